@@ -33,6 +33,7 @@ public class SFGoo : MonoBehaviour
     bool _dead;
     bool _levelEnded;
     bool _inWater;
+    bool _skinSet;
     float _lastInjureTime = -100f;
     float _move;
     bool _jump;
@@ -67,7 +68,8 @@ public class SFGoo : MonoBehaviour
         }
 
         SFSkinManager skinManager = SFSingleton<SFSkinManager>.Instance;
-        if (skinManager != null && skinManager.GetCurrentSkin() != null)
+        // A goo whose skin another part set (a picker, a skin box) keeps it.
+        if (!_skinSet && skinManager != null && skinManager.GetCurrentSkin() != null)
         {
             SetGooSkin(skinManager.GetCurrentSkin());
         }
@@ -283,6 +285,7 @@ public class SFGoo : MonoBehaviour
 
     public void SetGooSkin(SFGooSkin skin)
     {
+        _skinSet = true;
         Blob_Color = skin.Blob_Color;
         Blob_Rim = skin.Blob_Rim;
         UpdateGooSkin();

@@ -48,8 +48,9 @@ public class SFGooLevelLoader : MonoBehaviour
 		SFSingleton<SFMusicThemeManager>.Instance.NotifyLevelWasLoaded();
 	}
 
-	// The loader goes away once the loaded level has started: the map waits for LevelLoaderDisabled.
-	private void Update()
+	// The loader goes away once the loaded level has started, after the frame's updates have shown its
+	// screens: the map waits for LevelLoaderDisabled.
+	private void LateUpdate()
 	{
 		if (!_loaded || Time.unscaledTime < _disableTime)
 		{

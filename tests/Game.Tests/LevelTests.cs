@@ -105,14 +105,14 @@ public class LevelTests : GameTest
 		Host.Step();
 	}
 
-	void Collect(int count)
+	internal static void Collect(int count)
 	{
 		foreach (SFCollectible blob in Object.FindObjectsOfType<SFCollectible>())
 			if (count-- > 0) Host.Trigger2D(blob.gameObject, Tentacle, true);
 		Host.Step();
 	}
 
-	SFEndlevelgears Finish()
+	internal static SFEndlevelgears Finish()
 	{
 		Host.Trigger2D(LevelEnd, Tentacle, true);
 		Host.RunSeconds(1.2f);

@@ -66,6 +66,8 @@ public class MapTests : GameTest
 		{
 			SFLevelButton level = Levels[i] = Go("Level" + (i + 1), Map.ScrollRect.content, typeof(RectTransform), typeof(Animator)).AddComponent<SFLevelButton>();
 			level.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
+			level.transform.localPosition = new Vector3(400 * i, 0, 0);
+			map.GetComponent<SFNavigationScreen>().SelectableObjects.Add(new SFSelectableConfig { Object = level.gameObject, Type = SFSelectableObjectType.LevelButton });
 			level.UniqueId = level.LevelIndex = i + 1;
 			level.LevelName = "Level " + (i + 1);
 			level.IsFirstLevel = i == 0;
@@ -91,7 +93,7 @@ public class MapTests : GameTest
 		SFMenu menu = Make<SFMenu>();
 		menu.StartScreen = StartScreen;
 		menu.MapScreen = Map;
-		Host.Step();
+		if (loadScene) Host.Step();
 	}
 
 	internal void OpenMap()
@@ -214,9 +216,11 @@ public class MapTests : GameTest
 	[Fact]
 	public void B5_NextLevelUnlocks()
 	{
-		Progress("PISNormalCompleted1", "PISLevelUnlocked2", "PISNumTimesLevelCompleted1");
-		SFGooGlobals.LevelCompleted = SFGooGlobals.ShowMapScreen = true;
-		SFGooLevelLoader.GetInstance().LoadLevel(SFGooGlobals.MainSceneName, null, false);
+		Progress();
+		BuildLevel(SFGooPlayMode.Normal);
+		Collect(4);
+		Host.SendAnimationEvent(Finish().NextButton.gameObject, "OnPressAnimationFinished");
+		Host.RunUntil(() => Application.loadedLevelName == "main");
 		BuildMain(3, false);
 		Host.RunSeconds(1f);
 		Assert.True(Map.gameObject.activeSelf);
@@ -227,6 +231,8 @@ public class MapTests : GameTest
 		Assert.True(Levels[1].GetComponent<Animator>().GetBool("IsSelected"));
 		Assert.Equal(1, Map.Walker.GetCurrentPathIndex());
 		Assert.False(SFGooGlobals.LevelCompleted);
+		// The view ends on level 2 (x 400 in content 3000 wide, viewport 1000), not on level 1 (0.5).
+		Assert.Equal(0.7f, Map.ScrollRect.horizontalNormalizedPosition, 3);
 	}
 
 	[Fact]

@@ -29,6 +29,9 @@ public class SkinTests : GameTest
 		Restart();
 		Assert.Equal("Blue", Skins.GetCurrentSkin().SkinName);
 		Assert.Null(Skins.GetSkin(1, false));
+		SFGoo player = Goo("Goo");
+		Host.Step();
+		Assert.Equal(Skins.GetSkin(2, false).Blob_Color, player.Blob_Color);
 	}
 
 	[Fact]
@@ -38,9 +41,8 @@ public class SkinTests : GameTest
 		SFPlatformAchievement all = Make<SFPlatformAchievement>("Skins", achievements.transform);
 		all.AchievementId = "Skins";
 		all.GooglePlayId = "g_skins";
-		SFGoo preview = Goo("Preview");
 		SFSkinBox box = Make<SFSkinBox>("Box");
-		box.Goo = preview;
+		box.Goo = Goo("Preview");
 		box.SkinIndex = 1;
 		Host.Step();
 		Assert.True(box.gameObject.activeSelf);
@@ -91,6 +93,7 @@ public class SkinTests : GameTest
 			picks[i] = Make<SFGooSkinContainer>("Skin" + i, dialogGo.transform);
 			picks[i].SkinIndex = i + 1;
 			picks[i].LockIcon = new GameObject("Lock");
+			picks[i].Goo = Make<SFGoo>("Goo", picks[i].transform);
 		}
 		Skins.UnLockSkin(2);
 		areaGo.SetActive(true);
@@ -98,7 +101,10 @@ public class SkinTests : GameTest
 		Assert.Equal(Skins.GetSkin(0, false).Blob_Color, area.Goo.Blob_Color);
 
 		Host.Click(area.gameObject);
+		Host.Step();
 		Assert.True(dialogGo.activeSelf);
+		for (int i = 0; i < 2; i++)
+			Assert.Equal(Skins.GetSkin(i + 1, true).Blob_Color, picks[i].Goo.Blob_Color);
 		Assert.Equal(0f, powerUps.alpha);
 		Assert.False(powerUpsGoo.gameObject.activeSelf);
 		Assert.True(picks[0].LockIcon.activeSelf);
