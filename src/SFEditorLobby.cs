@@ -62,6 +62,8 @@ public class SFEditorLobby : MonoBehaviour
 
     void OpenEditor(SFEditorLevelInfo info)
     {
+        // The editor runs paused (its Start pauses it too, but only after OnLoad has added its timers).
+        Time.timeScale = 0;
         GooEditor.EditorLevelInfo = info;
         GooEditor.gameObject.SetActive(true);
         gameObject.SetActive(false);

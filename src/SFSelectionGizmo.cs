@@ -179,7 +179,10 @@ public class SFSelectionGizmo : MonoBehaviour
         SFSpline spline = t == null ? null : t.GetComponent<SFSpline>();
         if (spline == null) return;
         int index = Array.IndexOf(GooEditor.MaterialSelector.Materials, spline.FillMaterial);
-        if (index >= 0) GooEditor.MaterialSelector.SetSelectedMaterial(index);
+        if (index < 0) return;
+        // After a pick the selector already holds the new index, so the old tick is cleared here.
+        foreach (Toggle toggle in GooEditor.MaterialSelector.Panel.GetComponentsInChildren<Toggle>(true)) toggle.isOn = false;
+        GooEditor.MaterialSelector.SetSelectedMaterial(index);
     }
 
     public void UpdateSelectionPanel()

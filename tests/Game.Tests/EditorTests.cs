@@ -33,7 +33,7 @@ public class EditorTests : GameTest
 		return go;
 	}
 
-	void Build()
+	void Build(bool inLobby = false)
 	{
 		Make<SFScreenFader>().Overlay = Make<CanvasGroup>();
 		cam = Make<Camera>("WorldCamera");
@@ -145,6 +145,8 @@ public class EditorTests : GameTest
 		op.gameObject.SetActive(false);
 		at.gameObject.SetActive(false);
 		ge.gameObject.SetActive(false);
+		ed.gameObject.SetActive(!inLobby);
+		lobby.gameObject.SetActive(inLobby);
 		Host.Step(2);
 	}
 
@@ -289,6 +291,7 @@ public class EditorTests : GameTest
 		m.AutoPlay = false;
 		m.Velocity = 3;
 		m.MovedObject = g.transform;
+		g.GetComponent<SFEditorGroup>().AddMember(Place("End", -12, 0).transform);
 		m.Points = new[] { new SFMoverPoint(), new SFMoverPoint { Pos = V(4, 0), WaitTime = 1 } };
 		m.Looping = false;
 		p.GetComponentInChildren<Text>().text = "Hi";
@@ -298,9 +301,10 @@ public class EditorTests : GameTest
 		ed.OnSaveButtonClicked();
 		Assert.False(SFGooGlobals.Modified);
 		Restart();
-		Build();
-		ed.OnLoad();
+		Build(true);
+		ed.EditorLobby.OnEditLevelButtonClicked();
 		Host.RunSeconds(0.2f);
+		Assert.Equal("End", Obj("Group").GetComponent<SFEditorGroup>().Members.Single().name);
 		GameObject[] level = Level();
 		p = level.Single(o => o.name == "Platform");
 		m = p.GetComponent<SFMover>();
@@ -353,6 +357,7 @@ public class EditorTests : GameTest
 		Assert.False(SFGooEditor.CheckObjectPoint(spline.gameObject, V(-6, 3)));
 		ed.MaterialSelector.OnMaterialToggled(1, true);
 		Assert.Same(ed.MaterialSelector.Materials[1], spline.FillMaterial);
+		Assert.Equal(new[] { false, true }, ed.MaterialSelector.Panel.GetComponentsInChildren<Toggle>(true).Select(t => t.isOn));
 		ed.OnEditShape();
 		Host.RunSeconds(0.1f);
 		Stroke(V(-6, 3), V(-6, 4));
