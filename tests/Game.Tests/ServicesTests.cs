@@ -180,6 +180,7 @@ public class ServicesTests : GameTest
 		rotator.Show();
 		UniWebView view = GameObject.Find("UniWebViewObject").GetComponent<UniWebView>();
 		Assert.True(view.IsShown);
+		Assert.Contains("uniwebview://onclose", System.IO.File.ReadAllText(view.currentUrl.Substring(7)));
 		Host.Step(3);
 		Assert.False(view.IsShown);
 		Assert.Equal(2, closed);

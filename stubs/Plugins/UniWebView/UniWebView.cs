@@ -1,4 +1,5 @@
-// Stand-in for the UniWebView web view: nothing renders; a page loads only when a test says an ad is there, and a loaded ad, once shown, closes itself with the "onclose" message.
+// Stand-in for the UniWebView web view: nothing renders; a page loads only when a test says an ad is there
+// (and a file:// page only when its file exists), and a loaded ad, once shown, closes itself with the "onclose" message.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,11 +123,12 @@ public class UniWebView : MonoBehaviour
 		if (_loading)
 		{
 			_loading = false;
-			_loaded = AdAvailableForTest;
+			bool missing = currentUrl != null && currentUrl.StartsWith("file://") && !File.Exists(currentUrl.Substring(7));
+			_loaded = !missing && AdAvailableForTest;
 			if (_loaded && autoShowWhenLoadComplete)
 				Show(false, UniWebViewTransitionEdge.None, 0, null);
 			if (OnLoadComplete != null)
-				OnLoadComplete(this, _loaded, _loaded ? null : "no ad available");
+				OnLoadComplete(this, _loaded, _loaded ? null : missing ? "no file at " + currentUrl : "no ad available");
 			return;
 		}
 		if (_shown && _loaded && !_adEnded)
