@@ -95,23 +95,45 @@ public class SFTimerManager : MonoBehaviour
 		_animators.RemoveAll(a => a.Removed);
 	}
 
+	// A source played again before its fade-out ends keeps playing at its volume.
 	public void FadeoutAudioSource(AudioSource source, float duration)
 	{
 		float volume = source.volume;
+		float position = source.time, since = Time.unscaledTime;
+		bool wasPlaying = source.isPlaying, replayed = false;
 		AddAnimator(volume, 0f, duration, delegate(float value)
 		{
 			if (source != null)
 			{
-				source.volume = value;
+				replayed = replayed || PlayedAgain(source, wasPlaying, position, since);
+				source.volume = replayed ? volume : value;
 			}
 		}, false, 0f, "fadeout", true, delegate
 		{
 			if (source != null)
 			{
-				source.Stop();
+				if (!replayed)
+				{
+					source.Stop();
+				}
 				source.volume = volume;
 			}
 		});
+	}
+
+	// Played again: playing now, but not where playing on since the fade began would have taken it.
+	private static bool PlayedAgain(AudioSource source, bool wasPlaying, float position, float since)
+	{
+		if (!source.isPlaying || !wasPlaying)
+		{
+			return source.isPlaying;
+		}
+		float expected = position + (Time.unscaledTime - since) * Mathf.Abs(source.pitch);
+		if (source.loop && source.clip.length > 0f)
+		{
+			expected = Mathf.Repeat(expected, source.clip.length);
+		}
+		return Mathf.Abs(source.time - expected) > 0.1f;
 	}
 
 	private void Update()

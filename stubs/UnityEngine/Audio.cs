@@ -33,6 +33,17 @@ namespace UnityEngine
 			}
 		}
 
+		// The playback position in the clip; a looping clip starts over at its end.
+		public float time
+		{
+			get
+			{
+				if (!isPlaying) return 0f;
+				float t = (Time.unscaledTime - _started) * Mathf.Abs(pitch);
+				return loop && clip.length > 0f ? Mathf.Repeat(t, clip.length) : t;
+			}
+		}
+
 		public void Play()
 		{
 			_playing = clip != null;

@@ -171,7 +171,7 @@ namespace UnityEngine
 			float bestT = float.PositiveInfinity;
 			foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
 			{
-				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				Bounds b = c.bounds;
 				float tMin = 0f, tMax = distance;
 				Vector2 n = -d;

@@ -56,10 +56,12 @@ public class ObjectsTests : GameTest
 		beam.lineren2 = Go("Line2", beamGo.transform, typeof(LineRenderer)).GetComponent<LineRenderer>();
 		beam.start_point = Go("Start", beamGo.transform).transform;
 		beam.end_point = Go("End", beamGo.transform).transform;
-		Go("Sound", beamGo.transform, typeof(AudioSource));
+		AudioSource hum = Go("Sound", beamGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+		hum.clip = new AudioClip();
 		GameObject ray = Go("Ray", beamGo.transform, typeof(BoxCollider2D), typeof(SFEnemy));
 		ray.GetComponent<Collider2D>().isTrigger = true;
-		beam.Intervals = new[] { 1f, 2f };
+		// Off for as long as the hum's fade-out, then on.
+		beam.Intervals = new[] { 0.5f, 2f };
 		beamGo.SetActive(true);
 		int health = Goo.Health;
 
@@ -68,9 +70,10 @@ public class ObjectsTests : GameTest
 		Host.RunSeconds(1.1f);
 		Assert.True(ray.GetComponent<Collider2D>().enabled);
 		Assert.True(beam.lineren.enabled);
+		Assert.True(hum.isPlaying && hum.volume == 1f);
 		Host.Trigger2D(ray, Tentacle, true);
 		Assert.Equal(health - 1, Goo.Health);
-		Host.RunSeconds(2f);
+		Host.RunSeconds(1.6f);
 		Assert.False(ray.GetComponent<Collider2D>().enabled);
 		Assert.False(beam.lineren2.enabled);
 	}
@@ -96,6 +99,10 @@ public class ObjectsTests : GameTest
 		acid.delay = 0.5f;
 		acid.interval = 2f;
 		acid.CollisionEnableDelay = 0.2f;
+		// A looping pour that starts over during its fade-out is still stopped at the fade's end.
+		AudioSource pour = acid.gameObject.AddComponent<AudioSource>();
+		pour.clip = new AudioClip { length = 0.3f };
+		pour.loop = true;
 		Host.RunSeconds(0.6f);
 		Assert.True(acid.parts.enableEmission && acid.lineren.startWidth > 0 && !acid.col.enabled);
 		// The stream's collider grows down with the flow and reaches the goo.
@@ -103,9 +110,9 @@ public class ObjectsTests : GameTest
 		Assert.True(acid.col.enabled && acid.col.OverlapPoint(Goo.GetAveragePos()));
 		AssertHurts(acid.col.gameObject);
 		Host.RunSeconds(1.9f);
-		Assert.False(acid.parts.enableEmission || acid.col.enabled);
+		Assert.False(acid.parts.enableEmission || acid.col.enabled || pour.isPlaying);
 		Host.RunSeconds(0.6f);
-		Assert.True(acid.parts.enableEmission);
+		Assert.True(acid.parts.enableEmission && pour.isPlaying && pour.volume == 1f);
 	}
 
 	[Fact]
@@ -172,6 +179,7 @@ public class ObjectsTests : GameTest
 		MakeGoo(new Vector3(3, 0, 0));
 		Add<BoxCollider2D>("Wall", new Vector3(6, 0, 0)).size = new Vector2(1, 20);
 		Add<BoxCollider2D>("Ceiling", new Vector3(0, 4, 0)).size = new Vector2(20, 1);
+		Add<BoxCollider2D>("SwitchedOff", new Vector3(4.5f, 0, 0)).enabled = false;
 		SFRotatingLaser laser = Add<SFRotatingLaser>("Laser", Vector3.zero, typeof(BoxCollider2D), typeof(SFEnemy), typeof(spin));
 		laser.gameObject.layer = 2;
 		laser.GetComponent<spin>().speed = 90f;
