@@ -97,7 +97,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour {
     public void SetOnAuthenticatedAction(UnityAction action)
     {
         OnAuthenticatedAction = action;
-        if (Social.localUser.authenticated)
+        if (Social.localUser.authenticated && OnAuthenticatedAction != null)
         {
             OnAuthenticatedAction();
         }
@@ -230,7 +230,10 @@ public class SFPlatformAchievementsManager : MonoBehaviour {
         if (ConflictResolutionCallback == null)
         {
             SFDebug.LogError("you can not save without first specifying a conflict resolution callback");
-            onSavedAction(false);
+            if (onSavedAction != null)
+            {
+                onSavedAction(false);
+            }
             return;
         }
 
@@ -277,7 +280,10 @@ public class SFPlatformAchievementsManager : MonoBehaviour {
         if (ConflictResolutionCallback == null)
         {
             SFDebug.LogError("you can't load a game without first specifying a conflict resolution callback");
-            onLoadedAction(false, null);
+            if (onLoadedAction != null)
+            {
+                onLoadedAction(false, null);
+            }
             return;                
         }
 

@@ -401,6 +401,10 @@ public class ServicesHTests : GameTest, IDisposable
 		Assert.False(scheduled.ContainsKey(3));
 		manager.CancelAllNotifications();
 		Assert.Empty(scheduled);
+		var local = new Assets.Common.Source.Notifications.SFLocalNotificationsManager();
+		local.SendNotification(5, 30, "Lives", "Full", new Color32(255, 0, 0, 255));
+		local.SaveNotifications();
+		Assert.Equal("5:", PlayerPrefs.GetString("notifications"));
 		Assert.True(OneSignal.Device.Registered);
 		// The game's handler only logs a received push.
 		var logged = new System.Collections.Generic.List<string>();
@@ -495,7 +499,7 @@ public class ServicesCloudTests : GameTest
 		Assert.False(Menu().CloudEnabledToggle.isOn);
 	}
 
-	static void Item(Transform parent, string id, SFAchievementTriggerType type, float score, string next, int reward)
+	static void Item(Transform parent, string id, SFAchievementTriggerType type, float score, string next, int reward, int fishBites = -1)
 	{
 		var asm = typeof(SFAchievementsManager).Assembly;
 		const string ns = "Assets.Common.Source.Achievements.";
@@ -505,24 +509,31 @@ public class ServicesCloudTests : GameTest
 		set(item, "Id", id);
 		set(item, "Name", id);
 		set(item, "NextAchievementID", next);
-		set(item, "Trigger", Activator.CreateInstance(asm.GetType(ns + "SFAchievementTriggerItem"), type, score, new string[0], false, -1, false));
+		set(item, "Trigger", Activator.CreateInstance(asm.GetType(ns + "SFAchievementTriggerItem"), type, score, new string[0], false, fishBites, false));
 		object rewardItem = Activator.CreateInstance(asm.GetType(ns + "Representation.SFRewardItem"), true);
 		set(rewardItem, "VirtualItemId", "coin_currency");
 		set(rewardItem, "Quantity", reward);
 		set(item, "Reward", rewardItem);
 	}
 
-	static SFGooAchievementsManager Quests()
+	static SFGooAchievementsManager Quests(bool record = false)
 	{
 		SoomlaStore.Initialize(new ServicesTests.Coins());
 		GameObject root = new GameObject("Achievements");
 		root.tag = "Achievements";
-		Item(root.transform, "collect", SFAchievementTriggerType.VirtualItemUpdatedTrigger, 10, "fast", 5);
-		Item(root.transform, "lose", SFAchievementTriggerType.LostTrigger, 3, "", 1);
-		Item(root.transform, "fast", SFAchievementTriggerType.LostTrigger, 2, "", 1);
+		if (record)
+			Item(root.transform, "record", SFAchievementTriggerType.RecordTrigger, 5, "", 1, 2);
+		else
+		{
+			Item(root.transform, "collect", SFAchievementTriggerType.VirtualItemUpdatedTrigger, 10, "fast", 5);
+			Item(root.transform, "lose", SFAchievementTriggerType.LostTrigger, 3, "", 1);
+			Item(root.transform, "fast", SFAchievementTriggerType.LostTrigger, 2, "", 1);
+		}
 		GameObject config = new GameObject("Config");
 		config.SetActive(false);
-		config.AddComponent<SFAchievementsConfiguration>().MaxActiveAchievements = 2;
+		SFAchievementsConfiguration configuration = config.AddComponent<SFAchievementsConfiguration>();
+		configuration.MaxActiveAchievements = record ? 1 : 2;
+		configuration.RequeueAchievements = record;
 		config.SetActive(true);
 		return (SFGooAchievementsManager)SFSingleton<SFAchievementsManager>.Instance;
 	}
@@ -543,5 +554,14 @@ public class ServicesCloudTests : GameTest
 		quests = Quests();
 		Assert.True(quests.IsAchievementCompleted("collect"));
 		Assert.Equal(new[] { "lose", "fast" }, quests.GetActiveAchievements().Select(a => a.GetId()).OrderBy(i => i == "fast"));
+
+		// A run's time counts from its own start; a requeued record is open again.
+		Restart();
+		quests = Quests(true);
+		quests.NotifyRecordUpdated(10, 16, 2);
+		Assert.True(quests.IsAchievementCompleted("record"));
+		quests.OnGameOver();
+		Assert.Equal(new[] { "record" }, quests.GetActiveAchievements().Select(a => a.GetId()));
+		Assert.False(quests.IsAchievementCompleted("record"));
 	}
 }

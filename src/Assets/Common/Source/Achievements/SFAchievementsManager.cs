@@ -102,7 +102,9 @@ namespace Assets.Common.Source.Achievements {
         private void ActivateAchievements() {
             if (!_availableAchievements.Any() && !_activeAchievements.Any()) {
                 if (_requeueAchievements) {
+                    _completedAchievements.ForEach(achievement => achievement.Reset());
                     _availableAchievements.AddRange(_completedAchievements.Take(_completedAchievements.Count));
+                    _completedAchievements.Clear();
                 } else {
                     SFDebug.Log("All achievements have been completed!!!!");
                     return;

@@ -16,9 +16,7 @@ namespace Assets.Common.Source.Achievements {
                 IncreaseScore((int)currentTime - GetScore());
             }
             else {
-                if (_startTime == -1) {
-                    _startTime = currentTime;
-                }
+                _startTime = startTime;
                 if ((int)(currentTime - _startTime) <= GetScore()) {
                     return false;
                 }

@@ -9,7 +9,7 @@ namespace Assets.Common.Source.Achievements {
         }
 
         public bool NotifyItemHit(string itemId) {
-            var triggered = (_itemId == null || _itemId.Contains(itemId)) && IncreaseScore(1);
+            var triggered = (_itemId == null || _itemId.Equals(itemId)) && IncreaseScore(1);
             if (triggered) {
                 SFDebug.Log("Achievement : " + GetAchievementName() + " has been triggered. Score : " + GetScore()+ " from : " + GetLimit());
             }

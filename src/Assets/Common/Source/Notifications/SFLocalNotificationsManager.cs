@@ -20,7 +20,7 @@ namespace Assets.Common.Source.Notifications {
         private static string unityClass = "com.unity3d.player.UnityPlayerNativeActivity";
 
         public void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "") {
-            var jc = new AndroidJavaClass(fullClassName);
+            using var jc = new AndroidJavaClass(fullClassName);
             if (jc != null) {
                 // Only delayed notifications are tracked; a delay of zero is sent but never added
                 // to the map, so CancelAllNotifications cannot reach it.
@@ -34,7 +34,7 @@ namespace Assets.Common.Source.Notifications {
         }
 
         public void SendRepeatingNotification(int id, long delay, long timeout, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "") {
-            var jc = new AndroidJavaClass(fullClassName);
+            using var jc = new AndroidJavaClass(fullClassName);
             if (jc != null) {
                 if (delay > 0) {
                     _notifications[id] = new SFNotification(id, delay, title, message, bgColor, sound, vibrate, lights, bigIcon);
@@ -45,7 +45,7 @@ namespace Assets.Common.Source.Notifications {
         }
 
         public void CancelNotification(int id) {
-            var jc = new AndroidJavaClass(fullClassName);
+            using var jc = new AndroidJavaClass(fullClassName);
             if (jc != null) {
                 jc.CallStatic("CancelNotification", id);
                 // Removing an id that is not tracked does nothing.
@@ -54,7 +54,7 @@ namespace Assets.Common.Source.Notifications {
         }
 
         public void CancelAllNotifications() {
-            var jc = new AndroidJavaClass(fullClassName);
+            using var jc = new AndroidJavaClass(fullClassName);
             if (jc != null) {
                 // The map is only read here and cleared afterwards, so the loop is not disrupted.
                 foreach (var id in _notifications.Keys) {
@@ -65,7 +65,7 @@ namespace Assets.Common.Source.Notifications {
         }
 
         /// <summary>
-        /// Writes each notification under its own key and builds a colon list of ids.
+        /// Writes each notification under its own key and a colon list of their ids under "notifications".
         /// </summary>
         public void SaveNotifications() {
             if (!_notifications.Any()) {
@@ -76,6 +76,7 @@ namespace Assets.Common.Source.Notifications {
                 ids += notification.Id + ":";
                 PlayerPrefs.SetString("notification_" + notification.Id, notification.GetStorable());
             }
+            PlayerPrefs.SetString("notifications", ids);
             PlayerPrefs.Save();
         }
 
