@@ -161,9 +161,9 @@ public class SFButtonHandler
             return;
         }
 
-        // Assumes the hit object is one of Buttons; an unlisted one gives index -1.
-        int buttonIndex = GetButtonIndex(pointerEventData.pointerCurrentRaycast.gameObject.GetComponent<Button>());
-        if (!Buttons[buttonIndex].IsInteractable())
+        // The hit object may be a child of the button, such as its label; an unlisted one gives index -1.
+        int buttonIndex = GetButtonIndex(pointerEventData.pointerCurrentRaycast.gameObject.GetComponentInParent<Button>());
+        if (buttonIndex == -1 || !Buttons[buttonIndex].IsInteractable())
         {
             return;
         }
@@ -179,6 +179,7 @@ public class SFButtonHandler
             return;
         }
         int buttonIndex = GetButtonIndex(pointerEventData.pointerPress.GetComponent<Button>());
+        if (buttonIndex == -1) return;
         _buttonStates[buttonIndex].Pressed = false;
     }
 
@@ -191,7 +192,7 @@ public class SFButtonHandler
         }
 
         int buttonIndex = GetButtonIndex(pointerEventData.pointerPress.GetComponent<Button>());
-        if (!Buttons[buttonIndex].IsInteractable())
+        if (buttonIndex == -1 || !Buttons[buttonIndex].IsInteractable())
         {
             return;
         }

@@ -240,6 +240,9 @@ public class SFControlsMenu : MonoBehaviour
             _navigationScreen.IgnoreInput(_controlAssignmentActive);
 
             AssignButton.UpdateText(LEManager.GetLocString("btn_cancel"));
+            _activeControlActionIndex = 0;
+            _activeControlAction = Controls[0].GameAction;
+            SetMappingText();
             for (int i = 0; i < Controls.Length; i++)
             {
                 GameObject obj = Controls[i].HighlightedObject;

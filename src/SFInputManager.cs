@@ -888,7 +888,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
             return -1;
         }
 
-        for (int i = 1; i < 28; i++)
+        for (int i = 1; i <= 28; i++)
         {
             axisNames.Add("Joystick Axis " + i);
         }

@@ -166,6 +166,19 @@ public class InputTests : GameTest
 		Host.TapKey(KeyCode.JoystickButton1);
 		Host.RunSeconds(0.6f);
 		Assert.False(input.ShowControlsConfigurationDialog());
+
+		// A control clicked before Assign: the assignment still starts at the first control.
+		Restart();
+		input = StartInput(KnownPad);
+		menu = ControlsMenu(SFControlGameAction.JumpConfirm, SFControlGameAction.Smash);
+		menu.OnControlsImageClicked(menu.Controls[1].ControlImage);
+		menu.Activate();
+		Host.TapKey(KeyCode.JoystickButton4);
+		Host.RunSeconds(0.6f);
+		Host.TapKey(KeyCode.JoystickButton5);
+		Host.RunSeconds(0.6f);
+		Assert.Equal("JoystickButton4", input.GetKeyCode(SFControlGameAction.JumpConfirm));
+		Assert.Equal("JoystickButton5", input.GetKeyCode(SFControlGameAction.Smash));
 	}
 
 	static Touch Finger(int id, float x, float y, TouchPhase phase = TouchPhase.Began)
@@ -215,6 +228,15 @@ public class InputTests : GameTest
 		pad.CheckActionInput();
 		pad.CheckActionInput();
 		Assert.Equal(0f, pad.Delta.y);
+
+		// SFButtonHandler through an EventTrigger on its button: a press on the button's label presses the button.
+		SFButtonHandler handler = new SFButtonHandler { Buttons = new[] { UI<Button>("Smash", hud.gameObject) } };
+		handler.SetupButtons();
+		var trigger = handler.Buttons[0].gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+		trigger.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown });
+		trigger.triggers[0].callback.AddListener(handler.OnPointerDown);
+		Host.Click(UI<Text>("Label", handler.Buttons[0].gameObject).gameObject);
+		Assert.True(handler.IsButtonDown(handler.Buttons[0]));
 	}
 
 	[Fact]
