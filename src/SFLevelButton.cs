@@ -64,7 +64,7 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
 
 		if (_navigationScreen == null)
 		{
-			SFDebug.Log("No navigation screen for level : " + LevelName + " - " + LevelNameText.text);
+			SFDebug.Log("No navigation screen for level : " + LevelName + " - " + (LevelNameText != null ? LevelNameText.text : string.Empty));
 		}
     }
 
@@ -105,6 +105,7 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
 	/// </summary>
 	public void SetSelected( bool selected )
 	{
+		_animator = GetComponent<Animator>();
 		_animator.SetBool( "IsSelected", selected );
 		ExtendLegs(selected);
 

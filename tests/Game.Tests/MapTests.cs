@@ -175,6 +175,12 @@ public class MapTests : GameTest
 		Assert.True(Map.gameObject.activeSelf);
 		Host.Click(Levels[2].gameObject);
 		Assert.False(Levels[2].GetComponent<Animator>().GetBool("IsSelected"));
+
+		// A level button selected before its first frame (its Start not yet run) shows selected.
+		SFLevelButton fresh = Go("Level4", Map.ScrollRect.content, typeof(RectTransform), typeof(Animator)).AddComponent<SFLevelButton>();
+		fresh.Legs = new[] { Ui<Animator>("Leg", fresh.transform) };
+		fresh.SetSelected(true);
+		Assert.True(fresh.GetComponent<Animator>().GetBool("IsSelected") && fresh.Legs[0].GetBool("IsExtended"));
 	}
 
 	[Fact]
