@@ -61,7 +61,7 @@ public class SFShopList : MonoBehaviour
     
         if (_handleShopInitialization)
         {
-            _shopManager.AddShopInitializedHandler(OnShopInitialized);
+            _shopManager.AddMarketItemsRefreshFinishedHandler(OnMarketItemsRefreshedFinished);
         } else
         {
             _shopManager.AddShopInitializedHandler(OnShopInitialized);

@@ -582,12 +582,13 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
             _balanceChangedHandler += balanceChangedHandler;
         }
 
-        // Initial invoke
+        // Initial invoke, to the new subscriber only; before the store is initialised,
+        // OnSoomlaStoreInitialized gives every subscriber the starting balances.
+        if (!_shopInitialized)
+            return;
         foreach (VirtualCurrency virtualCurrency in _virtualCurrencies)
         {
-            // This invokes the whole delegate chain, so earlier subscribers are called again with
-            // the same balances. It throws if currencies are not built yet.
-            _balanceChangedHandler(virtualCurrency.ID, virtualCurrency.GetBalance(), 0);
+            balanceChangedHandler(virtualCurrency.ID, virtualCurrency.GetBalance(), 0);
         }
     }
     

@@ -37,7 +37,7 @@ public class ShopTests : GameTest
 		return category;
 	}
 
-	void Shop(bool list = true)
+	void Shop(bool list = true, System.Action beforeStart = null)
 	{
 		_manager = Make<SFShopManager>("Shop");
 		SFShopCategory powerups = Category("powerups");
@@ -58,6 +58,7 @@ public class ShopTests : GameTest
 		pack.RealCost = 0.99f;
 		if (list)
 			List();
+		beforeStart?.Invoke();
 		Host.Step(2);
 	}
 
@@ -210,10 +211,13 @@ public class ShopTests : GameTest
 	public void E7_Wallet()
 	{
 		Shop(false);
-		int balance = -1, earned = 0;
-		_manager.AddBalanceChangedHandler((id, b, added) => balance = b);
+		int balance = -1, earned = 0, heard = 0;
+		_manager.AddBalanceChangedHandler((id, b, added) => { balance = b; heard++; });
 		_manager.AddCoinEarnedHandler((id, amount) => earned += amount);
 		Assert.Equal(0, balance);
+		// A second listener gets its own starting balance; the first one is not told again.
+		_manager.AddBalanceChangedHandler((id, b, added) => { });
+		Assert.Equal(1, heard);
 		_manager.AddCoins(50, true);
 		_manager.AddCoins(5, false);
 		Assert.Equal(55, balance);
@@ -223,8 +227,11 @@ public class ShopTests : GameTest
 		Assert.Equal(35, _manager.GetCoins());
 
 		Restart();
-		Shop(false);
+		// A listener added before the store starts hears the starting balance once it has started.
+		balance = -1;
+		Shop(false, () => _manager.AddBalanceChangedHandler((id, b, added) => balance = b));
 		Assert.Equal(35, _manager.GetCoins());
+		Assert.Equal(35, balance);
 	}
 
 	[Fact]
