@@ -83,7 +83,7 @@ public class SFApplicationUpdater : MonoBehaviour
         {
             return Convert.ToInt32(version);
         }
-        return Convert.ToInt32(version.Substring(indexOf + 1));
+        return Convert.ToInt32(version.Substring(indexOf + 1).Split('.', ',')[0]);
     }
 
     public void OnUserResponse(bool ok)

@@ -185,15 +185,18 @@ public class SFCyvaFenServer : MonoBehaviour {
 		
 		UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> responseHandler = responseHandler1;
 		if (!name.Equals("crashreport") && !name.Equals("registeruser") && !_registrationCompleted) {
-			AddRegistrationCompletedHandler((bool res) => {
+			UnityEngine.Events.UnityAction<bool> onRegistration = null;
+			onRegistration = (bool res) => {
 				if (res == false){
+					RemoveRegistrationCompletedHandler(onRegistration);
 					SFDebug.LogError("registration failed again.");
 					if (responseHandler != null)
 						responseHandler(false, null, null );
 					return;
 				}
 				SendRequest(name, data, responseHandler);
-			});
+			};
+			AddRegistrationCompletedHandler(onRegistration);
 
 			if(!_awaitingRegistrationResponse)
 				SendRegistrationRequest ();

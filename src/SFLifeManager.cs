@@ -437,6 +437,7 @@ placement: ""video fullscreen interstitial""};
     public void PreloadNextVideoIOS()
     {
         SFDebug.Log("trying to preload applovin video ");
+        _preloading = true;
         OnApplovinVideoLoadedAction = delegate()
         {
             _preloading = false;

@@ -393,5 +393,7 @@ public class SFOfferList : MonoBehaviour {
         {
             SFCyvaFenServer.GetInstance().RemoveRegistrationCompletedHandler(OnRegistrationCompleted);
         }
+        Soomla.Vungle.SoomlaVungle.OnVungleHasAds -= OnVungleHasAds;
+        Soomla.Vungle.SoomlaVungle.OnVungleAdViewed -= OnVungleAddViewed;
     }
 }

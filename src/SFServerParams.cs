@@ -90,7 +90,7 @@ public class SFServerParams : MonoBehaviour {
 
 		try
 		{
-			val = System.Convert.ToSingle(resStr);
+			val = System.Convert.ToSingle(resStr, System.Globalization.CultureInfo.InvariantCulture);
 		}catch (System.Exception) {
 			SFDebug.LogError ("parameter " + key + " failed to parse value " + resStr);
 		}

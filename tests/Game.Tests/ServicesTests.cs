@@ -138,10 +138,10 @@ public class ServicesTests : GameTest
 		// With lives off nothing restores the saved turns: none until a video's end refills them.
 		Assert.False(lives.HasFullTurns());
 		AppLovin.AdAvailableForTest = true;
+		Host.Step();
 		lives.PreloadNextVideo();
-		Host.Step(3);
 		canvas.gameObject.SetActive(true);
-		lives.PlayVideo();
+		lives.PlayVideo(); // while the preload is still loading
 		Host.Step(3);
 		Assert.Equal(1, PlayerPrefs.GetInt("NumVideosWatched"));
 		Assert.True(lives.HasFullTurns());
@@ -223,7 +223,12 @@ public class ServicesHTests : GameTest, IDisposable
 	public void H6_Server()
 	{
 		StartServer();
+		// A device whose locale writes decimals with a comma reads the server's values as sent.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 		SFServerParams serverParams = Register();
+		System.Globalization.CultureInfo.CurrentCulture = culture;
+		Assert.Equal(1.5f, serverParams.ApkVersion);
 		Assert.True(SFCyvaFenServer.GetInstance().IsRegistrationCompleted());
 		Assert.Equal("DE", SFCyvaFenServer.GetInstance().GetCountryCode());
 		Assert.Equal(2, SFCyvaFenServer.GetInstance().Role);
@@ -247,6 +252,13 @@ public class ServicesHTests : GameTest, IDisposable
 		Assert.False(SFCyvaFenServer.GetInstance().IsRegistrationCompleted());
 		Assert.Equal(25, serverParams.VideoReward);
 		Assert.Equal("US", SFCyvaFenServer.GetInstance().GetCountryCode());
+		// Each request that waits for a failed registration hears of it once.
+		int failed = 0;
+		SFCyvaFenServer.GetInstance().SendRequest("getcredits", new JSONObject(), (ok, o, b) => failed++);
+		Host.Step(2);
+		SFCyvaFenServer.GetInstance().SendRequest("getcredits", new JSONObject(), null);
+		Host.Step(2);
+		Assert.Equal(1, failed);
 	}
 
 	// E8: the list shows the server's offers and the video offer; the Java plugin's redirect and install messages are sent as it would.
@@ -287,6 +299,12 @@ public class ServicesHTests : GameTest, IDisposable
 		Host.RunUntil(() => { lock (_server.Received) return _server.Received.Any(r => r.StartsWith("/campaigns/thebait/install") && r.Contains("click7")); }, 60);
 		Host.Step();
 		Assert.Equal(70, StoreInventory.GetItemBalance("coin_currency"));
+		Assert.Empty(rows());
+		// A list that is gone no longer hears of cached ads.
+		UnityEngine.Object.Destroy(list.gameObject);
+		Host.Step();
+		SFServerParams.GetInstance().VideoAllowedPeriod = 0;
+		Soomla.Vungle.SoomlaVungle.LoadAdForTests(30);
 		Assert.Empty(rows());
 
 		Restart();
@@ -337,7 +355,9 @@ public class ServicesHTests : GameTest, IDisposable
 		string asked = null;
 		updater.ShowMessageAction = (text, answer) => { asked = text; answer(true); };
 		Register();
+		Application.version = "1.4.2"; // major.minor.patch
 		updater.CheckForUpdate();
+		Application.version = "1.0";
 		Assert.NotNull(asked);
 		Assert.True(updater.Ui.activeSelf);
 		Assert.Equal(0f, bar.FillImage.fillAmount);
