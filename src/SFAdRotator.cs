@@ -46,6 +46,7 @@ public class SFAdRotator : MonoBehaviour
 		{
 			// The offline dialog takes over the close callback, which fires when it closes.
 			SFOfflineAdDialog.GetInstance().OnDialogClosedAction = OnAdRotatorClosed;
+			OnAdRotatorClosed = null;
 			SFOfflineAdDialog.GetInstance().Show();
 			return;
 		}
@@ -124,8 +125,8 @@ public class SFAdRotator : MonoBehaviour
 
 						if(!string.IsNullOrEmpty(cpaRef))
 						{
-							// The referrer, when there is one, is appended as a query string.
-							urlToOpen += "?referrer=" + cpaRef;
+							// The referrer, when there is one, is appended to the link's query string.
+							urlToOpen += (urlToOpen.Contains("?") ? "&" : "?") + "referrer=" + Uri.EscapeDataString(cpaRef);
 						}
 					}
 				}

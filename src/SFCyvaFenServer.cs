@@ -87,7 +87,7 @@ public class SFCyvaFenServer : MonoBehaviour {
 	
 	public void SendRegistrationRequest()
 	{
-		if (_registrationCompleted)
+		if (_registrationCompleted || _awaitingRegistrationResponse)
 			return;
 
 		int coins = 0;
@@ -228,6 +228,7 @@ public class SFCyvaFenServer : MonoBehaviour {
 			
 			responseHandler (true, resultJson, www.bytes );
 		}
+		www.Dispose ();
 	}
 
 	public void AddRegistrationCompletedHandler(UnityEngine.Events.UnityAction<bool> handler)

@@ -133,21 +133,23 @@ public class SFOfferList : MonoBehaviour {
         SFOfferElement[] offerElements = _scrollRect.content.GetComponentsInChildren<SFOfferElement>();
 
         bool changed = false;
+        int removed = 0;
         foreach (var element in offerElements) {
 
             // Each part is checked for null so offers without a package name are skipped.
             if (element != null && element.GetOffer() != null && element.GetOffer().PackageName != null && element.GetOffer().PackageName.Equals(packageName)) {
                 Destroy(element.gameObject);
                 changed = true;
+                removed++;
             }
         }
 
         // oops maybe we have removed all elements
         if (changed) {
-            // Destroy acts at frame end, so this query can still count elements removed above.
+            // Destroy acts at frame end, so this query still counts the elements removed above.
             offerElements = _scrollRect.content.GetComponentsInChildren<SFOfferElement>();
 
-            if (offerElements.Length == 0) {
+            if (offerElements.Length == removed) {
                 DisplayNoOffersMessage();
             }
 

@@ -49,10 +49,11 @@ public class SFOfflineAdDialog : MonoBehaviour
 	{
 		UiCanvas.gameObject.SetActive(false);
 
-		if(OnDialogClosedAction != null)
+		UnityAction onDialogClosed = OnDialogClosedAction;
+		OnDialogClosedAction = null;
+		if(onDialogClosed != null)
 		{
-			OnDialogClosedAction();
-			OnDialogClosedAction = null;
+			onDialogClosed();
 		}
 	}
 
