@@ -12,8 +12,8 @@ public class SFCyvaFenServer : MonoBehaviour {
 	public string GameId = "YOUR_GAME_ID";
 	public string GameKey = "YOUR_GAME_KEY";
 
-	public const string BaseUrl = "http://services.gameserver.example/services/";
-	public const string AlphaMobileUrl = "http://203.0.113.10";
+	public const string BaseUrl = "https://services.gameserver.example/services/";
+	public const string AlphaMobileUrl = "https://203.0.113.10";
 
 	//services
 	public const string GetLanguageService = "getlanguage";

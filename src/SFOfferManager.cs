@@ -94,7 +94,7 @@ public class SFOfferManager : MonoBehaviour
 
 	public void ClickOffer(SFOffer offer)
 	{
-		string url = "http://203.0.113.10/campaigns/thebait/offers/" + offer.OfferID;
+		string url = "https://203.0.113.10/campaigns/thebait/offers/" + offer.OfferID;
 
 		_pendingOffer = new SFPendingOffer();
 		_pendingOffer.PackageName = offer.PackageName;

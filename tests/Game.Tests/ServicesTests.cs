@@ -291,7 +291,7 @@ public class ServicesHTests : GameTest, IDisposable
 		Assert.Equal(40, StoreInventory.GetItemBalance("coin_currency"));
 
 		Host.Click(rows()[0].GetComponentInChildren<Button>().gameObject);
-		Assert.Contains("OpenOfferUrlStatic http://203.0.113.10/campaigns/thebait/offers/7", SFCyvaFenActivity.Calls);
+		Assert.Contains("OpenOfferUrlStatic https://203.0.113.10/campaigns/thebait/offers/7", SFCyvaFenActivity.Calls);
 		offers.SendMessage("UrlRedirectCompleted", "market://details?id=com.example.sample&referrer=click7");
 		Assert.Equal("com.example.sample", Soomla.KeyValueStorage.GetValue("PendingOfferPackageName0"));
 		offers.SendMessage("OnOfferChangedState", "com.example.sample;1");
