@@ -151,8 +151,8 @@ public class SFBoss2 : SFBossBase
 
     void OnHeadCollision(Collision2D coll)
     {
-        // A goo hit counts at most once every 2 seconds.
-        if (coll.gameObject.layer == _gooLayer && hit_time < Time.time - 2)
+        // A goo hit counts at most once every 2 seconds, and none once health is gone.
+        if (coll.gameObject.layer == _gooLayer && hit_time < Time.time - 2 && TEST_HEALTH > 0)
     {
             anim.SetTrigger("OnHit");
         hit_time = Time.time;

@@ -194,15 +194,15 @@ public class SFHUD : MonoBehaviour
 		SFInputDevice inputDevice = instance.GetInputDevice();
 		bool controllerAttached = inputDevice != null && inputDevice.ControllerType != SFControllerType.None && inputDevice.ControllerType != SFControllerType.Keyboard;
 		bool showOnScreenButtons = !controllerAttached && !instance.IsStandAloneBuild() && !instance.isAndroidTv();
-		// When the configuration dialog opens, gameplay is muted and blocked first and any pause
-		// is resumed. The dialog's close callback undoes the block.
+		// When the configuration dialog opens, any pause is resumed first, then gameplay is muted
+		// and blocked. The dialog's close callback undoes the block.
 		if (instance.ShowControlsConfigurationDialog())
 		{
-			this.OnControlsMenuStateChanged(true);
 			if (this.Paused)
 			{
 				this.OnResumeButtonClicked();
 			}
+			this.OnControlsMenuStateChanged(true);
 			if (this.ControlsMenuWindow != null)
 			{
 				this.ControlsMenuWindow.Activate(delegate
@@ -297,7 +297,7 @@ public class SFHUD : MonoBehaviour
 		{
 			SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
 		}
-		SFEventDelegator.Broadcast(SFEventType.GameplayPause, !controllerAttached);
+		SFEventDelegator.Broadcast(SFEventType.GameplayPause, controllerAttached);
 	}
 
 	private void Update()
@@ -950,7 +950,7 @@ public class SFHUD : MonoBehaviour
 				if (this._healthBarWasActive)
 				{
 					this.HealthBar.gameObject.SetActive(true);
-					this._healthBarWasActive = true;
+					this._healthBarWasActive = false;
 				}
 			}
 			else if (this.HealthBar.gameObject.active)

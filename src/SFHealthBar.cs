@@ -71,6 +71,7 @@ public class SFHealthBar : MonoBehaviour
         SFTimerManager.GetInstance().AddAnimator(startValue, newHealth, UpdateDuration, (value) => 
             {
                 HealthSlider.value = value;
+                HealthImage.color = Color.Lerp(EndColor, StartColor, value / HealthSlider.maxValue);
             }, 
             false, 
             0.0f, 

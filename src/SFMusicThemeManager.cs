@@ -91,12 +91,11 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 
 		if (_activeTimers.Any())
 		{
-			// Removes ids prefix+0 up to prefix+(count-1) only, which need not match the ids built
-			// from _timerIndex; with nothing added to _activeTimers the loop never runs.
+			// Removes every timer and animator started under the music prefix since the last load.
 			for (int i = 0; i < _activeTimers.Count; i++)
 			{
-				SFTimerManager.GetInstance().RemoveTimer(_musicTimerId + i);
-				SFTimerManager.GetInstance().StopAnimator(_musicTimerId + i);
+				SFTimerManager.GetInstance().RemoveTimer(_activeTimers[i]);
+				SFTimerManager.GetInstance().StopAnimator(_activeTimers[i]);
 			}
 			_activeTimers.Clear();
 		}
@@ -169,6 +168,7 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 			}
 		}
 
+		SFTimerManager.GetInstance().StopAnimator("stopPlaying" + targetAudioSource.GetHashCode());
 		targetAudioSource.clip = clip;
 		// The new clip starts 0.5 s later, after most of the 0.3 s fade-out; volume is 0.1 instead
 		// of 1 while lowered after a death.
@@ -178,7 +178,7 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 			targetAudioSource.enabled = true;
 			targetAudioSource.volume = _lowVolume ? 0.1f : 1f;
 			targetAudioSource.Play();
-		}, true, _musicTimerId + _timerIndex++);
+		}, true, NextTimerId());
 	}
 
 	/// <summary>
@@ -282,7 +282,12 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 			if (lp != null)
 			{
 				SFDebug.Log(lp + " is not an actual game level. Restarting the music theme.");
-				NotifyLevelWasLoaded();
+				// StartPlaying starts no theme on a special level, so the one heard is played over.
+				AudioSource playing = _audioSourceMain.isPlaying ? _audioSourceMain : _audioSourceSecondary;
+				if (playing.isPlaying)
+				{
+					playing.Play();
+				}
 				return;
 			}
 		}
@@ -361,6 +366,7 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 
 		if (musicTheme != null)
 		{
+			SFTimerManager.GetInstance().StopAnimator("stopPlaying" + targetAudioSource.GetHashCode());
 			targetAudioSource.clip = musicTheme.Clip;
 			targetAudioSource.loop = musicTheme.Loopable;
 			// Source stays silent and disabled until the 0.5 s timer enables it, so the old source
@@ -373,10 +379,10 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 					targetAudioSource.enabled = true;
 					targetAudioSource.volume = _lowVolume ? 0.1f : 1f;
 					targetAudioSource.Play();
-				}, true, _musicTimerId + _timerIndex++);
+				}, true, NextTimerId());
 
 			// Levels that turn fades off jump to full volume; all others ramp from 0 to 1 over 2 s
-			// alongside the delayed start.
+			// alongside the delayed start, kept at 0.1 or below while the volume is lowered.
 			if (levelMusic != null && !levelMusic.UseFadeEffects)
 			{
 				targetAudioSource.volume = 1f;
@@ -385,8 +391,8 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 			{
 				SFTimerManager.GetInstance().AddAnimator(targetAudioSource.volume, 1f, 2f, delegate (float value)
 					{
-						targetAudioSource.volume = value;
-					}, false, 0f, _musicTimerId + _timerIndex++, true, null);
+						targetAudioSource.volume = _lowVolume ? Mathf.Min(value, 0.1f) : value;
+					}, false, 0f, NextTimerId(), true, null);
 			}
 
 			_currentPlayingMusicTheme = musicTheme;
@@ -425,9 +431,9 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 		}
 		else
 		{
-			// Only one fade-out can run under the "stopPlaying" id, so a new fade cancels the
-			// previous one, even on the other source.
-			SFTimerManager.GetInstance().StopAnimator("stopPlaying");
+			// One fade-out runs per source, so a new fade cancels the previous one on the same
+			// source only.
+			SFTimerManager.GetInstance().StopAnimator("stopPlaying" + targetAudioSource.GetHashCode());
 			SFTimerManager.GetInstance().AddAnimator(targetAudioSource.volume, 0f, fadeOutEffectDelay, delegate(float value)
 				{
 					targetAudioSource.volume = value;
@@ -438,7 +444,7 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 						SFDebug.Log("Stop playing with fade out effects.");
 						targetAudioSource.Stop();
 					}
-				}, false, 0f, "stopPlaying", true, null);
+				}, false, 0f, "stopPlaying" + targetAudioSource.GetHashCode(), true, null);
 		}
 	}
 
@@ -456,13 +462,23 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 			SFTimerManager.GetInstance().AddAnimator(targetAudioSource.volume, 1f, 2f, delegate (float value)
 			{
 				// Only ever raises the volume, so a ramp starting below the current level never
-				// lowers it.
-				if (targetAudioSource.volume < value)
+				// lowers it, and stops raising once LowerVolume is called.
+				if (!_lowVolume && targetAudioSource.volume < value)
 				{
 					targetAudioSource.volume = value;
 				}
-			}, false, 0f, _musicTimerId + _timerIndex++, true, null);
+			}, false, 0f, NextTimerId(), true, null);
 		}
+	}
+
+	/// <summary>
+	/// A new id under the music prefix, kept so that NotifyLevelWasLoaded can remove it.
+	/// </summary>
+	private string NextTimerId()
+	{
+		string id = _musicTimerId + _timerIndex++;
+		_activeTimers.Add(id);
+		return id;
 	}
 
 	private void LowerVolume(AudioSource targetAudioSource, float endValue = 0.1f)
@@ -477,7 +493,7 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 				{
 					targetAudioSource.volume = value;
 				}
-			}, false, 0f, _musicTimerId + _timerIndex++, true, null);
+			}, false, 0f, NextTimerId(), true, null);
 		}
 	}
 }

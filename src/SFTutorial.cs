@@ -46,6 +46,7 @@ public class SFTutorial : MonoBehaviour {
         }
         
         UiCanvas.gameObject.SetActive(true);
+        _hiding = false;
 
         // Fades in over 0.5 seconds. Update ignores taps until alpha reaches 1, so a tap during
         // the fade cannot dismiss.
@@ -76,6 +77,7 @@ public class SFTutorial : MonoBehaviour {
         if (IsLastTutorial) {
             PlayerPrefs.SetInt("tutorialfinished", 1);
         }
+        _hiding = true;
         SFTimerManager.GetInstance().AddAnimator(1.0f, 0.0f, 0.5f, delegate(float v) {
             if (FadeOut)
             {
@@ -185,6 +187,7 @@ public class SFTutorial : MonoBehaviour {
 
     private UnityAction<bool> _onFinishedAction;
     private float _showStartTime;
+    private bool _hiding;
     
     public void OnClick(BaseEventData bdata)
     {
@@ -199,7 +202,8 @@ public class SFTutorial : MonoBehaviour {
         if (!UiCanvas.gameObject.activeSelf) {
             return;
         }
-        if (UiGroup.alpha < 1.0f) {
+        // Once hidden, it waits for the next Show, even if FadeOut leaves the alpha at 1.
+        if (UiGroup.alpha < 1.0f || _hiding) {
             return;
         }
         // A 2 second grace period after Show, so the tap that triggered the tutorial does not
@@ -208,7 +212,7 @@ public class SFTutorial : MonoBehaviour {
             return;
         }
         // Any touch counts, not only new ones, so a finger held down dismisses the tutorial as
-        // soon as the other checks pass.
+        // soon as the other checks pass, once.
         if (Input.touchCount > 0 || Input.GetMouseButtonDown(0)) {
             Hide(DeactivateOnDismiss);
         }

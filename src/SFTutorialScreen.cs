@@ -67,11 +67,11 @@ public class SFTutorialScreen : MonoBehaviour {
     }
 
     private void Unpause() {
+        _paused = false;
         Vector3 startPos = Camera.main.transform.position;
         SFTimerManager.GetInstance().AddAnimator(0.0f, 1.0f, 0.5f, delegate(float val) {
             Camera.main.transform.position = Vector3.Lerp(startPos, _oldCameraPos, Mathf.Sqrt(val));
             if (val == 1.0f) {
-                _paused = false;
                 // Restores time scale 0.4 seconds after the camera returns, keeping a held touch
                 // from carrying into play at once.
                 SFTimerManager.GetInstance().AddTimer(0.4f, () => {

@@ -76,9 +76,8 @@ public class SFWater : MonoBehaviour {
         _width = bounds.size.x;
         _height = bounds.size.y;
         // Places about one point per PointDensity units; a width of 20 with density 2 gives 10
-        // points. If the width is under 2*PointDensity, the count is below 2 and the step division
-        // breaks.
-        _numPoints = (int)(_width / PointDensity);
+        // points. At least 2 points, so the step division holds for a narrow collider.
+        _numPoints = Mathf.Max(2, (int)(_width / PointDensity));
         _step = _width / (_numPoints - 1);
         _meshRenderer = GetComponent<MeshRenderer>();
         
@@ -309,11 +308,12 @@ public class SFWater : MonoBehaviour {
                     _lastPerturbeTime = Time.time;
                 }
                 _perturbeX = collider.gameObject.transform.position.x - transform.position.x;
+                float perturbeX = _perturbeX;
                 // Two impulses spread left and right by 15 units over 1.2 seconds and weaken to
                 // nothing.
                 SFTimerManager.GetInstance().AddAnimator(0, 1, 1.2f, delegate(float val) {
-                    Splash(_perturbeX - 15f * val, -InitialVel * avgVel * (1f - val));
-                    Splash(_perturbeX + 15f * val, -InitialVel * avgVel * (1f - val));
+                    Splash(perturbeX - 15f * val, -InitialVel * avgVel * (1f - val));
+                    Splash(perturbeX + 15f * val, -InitialVel * avgVel * (1f - val));
                 }, false, 0, "default", false, null);
             }
 

@@ -223,6 +223,15 @@ public class AudioOptionsTests : GameTest
 		Host.Trigger2D(LevelEnd, Tentacle, true);
 		Host.RunSeconds(3f);
 		Assert.Equal("end", Playing().clip.name);
+
+		// On a special level the goo's respawn starts the music heard there over.
+		SFGooLevelLoader.GetInstance().LoadLevel("tutorial");
+		Host.RunSeconds(2f);
+		music.PlayClip(new AudioClip { name = "boss" });
+		BuildLevel(SFGooPlayMode.Normal, 1, false);
+		for (int i = 0; i < 3; i++) { Host.RunSeconds(1.1f); Goo.Injure(); }
+		Host.RunSeconds(2.5f);
+		Assert.Contains(music.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "boss" && s.time < 1.1f);
 	}
 
 	[Fact]

@@ -96,6 +96,23 @@ public class InputTests : GameTest
 		Assert.Equal("Keyboard", input.GetInputDeviceDisplayName());
 		Assert.False(LevelTests.Hud.ControllerGameObject.activeSelf);
 		Assert.Equal(2, heard);
+
+		// An unknown gamepad during a pause opens the controls window: play stays blocked and paused until it closes.
+		bool paused = false;
+		SFEventDelegator.AddListener<bool>(SFEventType.GameplayPause, p => paused = p);
+		SFHUD hud = LevelTests.Hud;
+		hud.ControlsMenuWindow = ControlsMenu(SFControlGameAction.JumpConfirm);
+		hud.ControlsMenuWindow.gameObject.SetActive(false);
+		Host.TapKey(KeyCode.Escape);
+		Host.RunSeconds(0.5f);
+		Host.SetJoystickNames(UnknownPad);
+		Host.RunSeconds(1.2f);
+		Assert.True(hud.ControlsMenuWindow.IsWindowVisible() && paused);
+		Assert.False(hud.GetComponent<CanvasGroup>().interactable);
+		hud.ControlsMenuWindow.OnBackButtonClickAction();
+		Host.RunSeconds(0.2f);
+		Assert.False(paused);
+		Assert.True(hud.GetComponent<CanvasGroup>().interactable);
 	}
 
 	[Fact]
@@ -278,6 +295,15 @@ public class InputTests : GameTest
 		skins.SetActive(true);
 		Host.Step();
 		Assert.False(SFTutorial.IsTutorialActive());
+		// Shown again and left at full alpha, a finger held on it ends it once.
+		int ended = 0;
+		tip.FadeOut = false;
+		SFTutorial.ShowTutorial("TutorialSkinInfo", done => ended++, 0, true);
+		Host.RunSeconds(2.5f);
+		Host.SetTouches(Finger(0, 10, 10));
+		Host.RunSeconds(0.6f);
+		Host.SetTouches();
+		Assert.Equal(1, ended);
 
 		// A stop moves the camera to its hint and holds play, pause too, until jump (J, as bound above).
 		Restart();

@@ -181,6 +181,24 @@ public class LevelTests : GameTest
 		Host.RunSeconds(1.2f);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(Hud.PauseMenu.activeSelf || Hud.Paused);
+
+		// A boss bar hidden by a pause comes back at the resume, but not once the boss is gone.
+		Hud.gameObject.SetActive(false);
+		Hud.HealthBar = Go("Bar", Hud.transform, typeof(RectTransform), typeof(Slider), typeof(Image)).AddComponent<SFHealthBar>();
+		Hud.HealthBar.HealthSlider = Hud.HealthBar.GetComponent<Slider>();
+		Hud.HealthBar.HealthImage = Hud.HealthBar.GetComponent<Image>();
+		Hud.gameObject.SetActive(true);
+		SFEventDelegator.Broadcast(SFEventType.BossBattleEnabled, 3f, Color.clear, Color.clear, -1f);
+		for (int i = 0; i < 2; i++)
+		{
+			Hud.OnPauseButtonClicked();
+			Host.RunSeconds(0.5f);
+			Assert.False(Hud.HealthBar.gameObject.activeSelf);
+			Hud.OnResumeButtonClicked();
+			Host.RunSeconds(1.2f);
+			Assert.Equal(i == 0, Hud.HealthBar.gameObject.activeSelf);
+			SFEventDelegator.Broadcast(SFEventType.BossBattleDisabled);
+		}
 	}
 
 	[Theory]

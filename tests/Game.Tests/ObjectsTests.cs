@@ -449,7 +449,11 @@ public class ObjectsTests : GameTest
 		Assert.True(boss.anim.GetBool("OnDeath"));
 		Assert.Contains("FinishedChapter2", AppMetrica.Instance.Events);
 		Assert.Equal(100.0, GooglePlayGames.PlayGamesPlatform.Instance.Achievements["gpg_Boss2"]);
-		Host.RunSeconds(6.1f);
+		// Hits during the death delay no longer count.
+		Host.RunSeconds(2.1f);
+		Host.Collision2D(head, Tentacle.gameObject, true);
+		Assert.Equal(0f, boss.TEST_HEALTH);
+		Host.RunSeconds(4f);
 		Assert.False(bar.gameObject.activeSelf);
 	}
 
