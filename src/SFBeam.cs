@@ -19,13 +19,13 @@ public class SFBeam : MonoBehaviour
     private int _curInterval;
     private float _lastIntervalTime;
 
-    private AudioSource _defualtAudioSource;
+    private AudioSource _defaultAudioSource;
 
     void Awake()
     {
-        _defualtAudioSource = GetComponentInChildren<AudioSource>();
+        _defaultAudioSource = GetComponentInChildren<AudioSource>();
         // Requires a child AudioSource; ShowBeam plays or fades it every time.
-        _defualtAudioSource.playOnAwake = false;
+        _defaultAudioSource.playOnAwake = false;
     }
 
 	public void Start()
@@ -80,11 +80,11 @@ public class SFBeam : MonoBehaviour
 
         if (_beamVisible)
         {
-            _defualtAudioSource.Play();
+            _defaultAudioSource.Play();
         }
         else
         {
-            SFTimerManager.GetInstance().FadeoutAudioSource(_defualtAudioSource, 0.5f);
+            SFTimerManager.GetInstance().FadeoutAudioSource(_defaultAudioSource, 0.5f);
         }
 
 

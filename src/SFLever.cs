@@ -23,7 +23,7 @@ public class SFLever : MonoBehaviour {
   int pressed;
   float press_time;
   Vector3 _initialPos;
-  bool _reseting = false;
+  bool _resetting = false;
   bool _sentFlag = false;
 
   // Use this for initialization
@@ -61,14 +61,14 @@ public class SFLever : MonoBehaviour {
       lever.angularVelocity = 60*pressed;
       if (Time.time > press_time + 1f)
       {
-        _reseting = true;
+        _resetting = true;
         reset = true;
         pushing = false;
       }
     }
 
-    // _reseting blocks a new press until the lever has settled back upright.
-    if(pushing && reset && !_reseting && Mathf.Abs(ang) > ThresholdAngle)
+    // _resetting blocks a new press until the lever has settled back upright.
+    if(pushing && reset && !_resetting && Mathf.Abs(ang) > ThresholdAngle)
     {
       // Start pressing
       reset = false;
@@ -151,7 +151,7 @@ public class SFLever : MonoBehaviour {
       }
     }
 
-    if (_reseting && Mathf.Abs(ang) < ThresholdAngle && !_sentFlag)
+    if (_resetting && Mathf.Abs(ang) < ThresholdAngle && !_sentFlag)
     {
       _sentFlag = true;
       // Multiplying mass by 100 makes the lever hard to push during the 0.6 s plus
@@ -164,7 +164,7 @@ public class SFLever : MonoBehaviour {
             {
               return;
             }
-            _reseting = false;
+            _resetting = false;
             _sentFlag = false;
             rb.mass = rb.mass / 100.0f;
           }, false);

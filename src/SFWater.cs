@@ -22,8 +22,8 @@ public class SFWater : MonoBehaviour {
     private float       _width          = 10;
     private float       _height         = 10;
     
-    private float _perturbeX = -10;
-    private float _perturbeTime;
+    private float _perturbX = -10;
+    private float _perturbTime;
 
     private MeshFilter _meshFilter;
     private MeshRenderer _meshRenderer;
@@ -33,7 +33,7 @@ public class SFWater : MonoBehaviour {
     private float[] _particleVel;
     private float[] _particlePos;
     private float _step;
-    private float _lastPerturbeTime;
+    private float _lastPerturbTime;
 
     private bool _simulatePhysics;
     
@@ -108,7 +108,7 @@ public class SFWater : MonoBehaviour {
     private Mesh CreateMesh() {
         // Sized for two rows, but UpdateMeshVertices assigns three rows (the surface, middle and
         // bottom) before the triangles are set.
-        Mesh meshFilter = new Mesh {
+        Mesh mesh = new Mesh {
             vertices = new Vector3[_numPoints * 2],
             uv = new Vector2[_numPoints * 2]
         };
@@ -120,9 +120,9 @@ public class SFWater : MonoBehaviour {
             return null;
         }
         
-        UpdateMeshVertices(meshFilter, true);
+        UpdateMeshVertices(mesh, true);
 
-        meshFilter.subMeshCount = 1;  //This poly will only use 1 material.
+        mesh.subMeshCount = 1;  //This poly will only use 1 material.
         List<int> tris = new List<int>();
         // Each column makes two quads: surface to middle and middle to bottom, with two triangles
         // each.
@@ -144,13 +144,13 @@ public class SFWater : MonoBehaviour {
             tris.Add(i + _numPoints);
         }
         
-        meshFilter.SetTriangles(tris.ToArray(), 0);
+        mesh.SetTriangles(tris.ToArray(), 0);
         
 
-        meshFilter.MarkDynamic();
-        meshFilter.RecalculateBounds();
+        mesh.MarkDynamic();
+        mesh.RecalculateBounds();
 
-        return meshFilter;
+        return mesh;
     }
 
     private void UpdateWaterPhysics() {
@@ -298,22 +298,22 @@ public class SFWater : MonoBehaviour {
                 // Splash particles are limited to one burst per 0.8 seconds and need a downward
                 // speed faster than 10. At avgVel = -20 this emits 25 particles with startSpeed
                 // 10.
-                if (Time.time - _lastPerturbeTime > 0.8f && avgVel < -10) {
+                if (Time.time - _lastPerturbTime > 0.8f && avgVel < -10) {
                     if (SplashEffect != null) {
                         SplashEffect.transform.position = new Vector3(collider.transform.position.x,
                             collider.transform.position.y, 0);
                         SplashEffect.startSpeed = 5 - avgVel / 4;
                         SplashEffect.Emit(Mathf.RoundToInt(5 - avgVel));
                     }
-                    _lastPerturbeTime = Time.time;
+                    _lastPerturbTime = Time.time;
                 }
-                _perturbeX = collider.gameObject.transform.position.x - transform.position.x;
-                float perturbeX = _perturbeX;
+                _perturbX = collider.gameObject.transform.position.x - transform.position.x;
+                float perturbX = _perturbX;
                 // Two impulses spread left and right by 15 units over 1.2 seconds and weaken to
                 // nothing.
                 SFTimerManager.GetInstance().AddAnimator(0, 1, 1.2f, delegate(float val) {
-                    Splash(perturbeX - 15f * val, -InitialVel * avgVel * (1f - val));
-                    Splash(perturbeX + 15f * val, -InitialVel * avgVel * (1f - val));
+                    Splash(perturbX - 15f * val, -InitialVel * avgVel * (1f - val));
+                    Splash(perturbX + 15f * val, -InitialVel * avgVel * (1f - val));
                 }, false, 0, "default", false, null);
             }
 
