@@ -45,7 +45,7 @@ public class SFBoss1 : SFBossBase
 			anim.SetTrigger("get_hit");
 
             SFCamera.shake = 0.5f;
-			Transform partsInstance = Instantiate(enemy_parts, transform.position, enemy_parts.rotation) as Transform;
+			Transform partsInstance = Instantiate(enemy_parts, transform.position, enemy_parts.rotation);
 			Destroy(partsInstance.gameObject, 1.5f);
 
             SFEventDelegator.Broadcast(SFEventDelegator.EventsEnum.BossHUD_UpdateHP, (float)hp);

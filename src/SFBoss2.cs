@@ -68,7 +68,7 @@ public class SFBoss2 : SFBossBase
 
 		if (gun == 0)
 		{
-			Transform bulletInstance = Instantiate(bullet, gun1.position, bullet.rotation) as Transform;
+			Transform bulletInstance = Instantiate(bullet, gun1.position, bullet.rotation);
             SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
 			// Random.Range with ints excludes the maximum, so ypos is -1, 0 or 1.
 			scr.ypos = Random.Range(-1, 2);
@@ -76,7 +76,7 @@ public class SFBoss2 : SFBossBase
 		}
 		else
 		{
-			Transform bulletInstance = Instantiate(bullet, gun2.position, bullet.rotation) as Transform;
+			Transform bulletInstance = Instantiate(bullet, gun2.position, bullet.rotation);
             SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
 			scr.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
@@ -91,7 +91,7 @@ public class SFBoss2 : SFBossBase
 	}
 	void Shoot2()
 	{
-		Transform bulletInstance = Instantiate(bullet3, mouthpoint.position, bullet3.rotation) as Transform;
+		Transform bulletInstance = Instantiate(bullet3, mouthpoint.position, bullet3.rotation);
         SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
 		scr.ypos = -2;
 		Destroy(bulletInstance.gameObject, 7f);
@@ -107,14 +107,14 @@ public class SFBoss2 : SFBossBase
 	{
 		if (gun == 0)
 		{
-			Transform bulletInstance = Instantiate(bulletBG, gunbg1.position, gunbg1.rotation) as Transform;
+			Transform bulletInstance = Instantiate(bulletBG, gunbg1.position, gunbg1.rotation);
             SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
 			scr.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
 		}
 		else
 		{
-			Transform bulletInstance = Instantiate(bulletBG, gunbg2.position, gunbg2.rotation) as Transform;
+			Transform bulletInstance = Instantiate(bulletBG, gunbg2.position, gunbg2.rotation);
             SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
 			scr.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
@@ -128,7 +128,7 @@ public class SFBoss2 : SFBossBase
 
 			// Spawns bullets spread over 45 units horizontally and stacked 5 apart vertically.
 			// Higher bullets live 2 s longer each, so they last long enough to fall.
-			Transform bulletInstance = Instantiate(bullet2, transform.position + new Vector3(-15f + Random.Range(0f, 45f), 30 + i * 5, 0), Quaternion.Euler(new Vector3(0,0,-90))) as Transform;
+			Transform bulletInstance = Instantiate(bullet2, transform.position + new Vector3(-15f + Random.Range(0f, 45f), 30 + i * 5, 0), Quaternion.Euler(new Vector3(0,0,-90)));
 			Destroy(bulletInstance.gameObject, 7 + i * 2);
 		}
 		anim.SetInteger("Cycle", anim.GetInteger("Cycle") + 1);

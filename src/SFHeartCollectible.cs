@@ -47,9 +47,9 @@ public class SFHeartCollectible : MonoBehaviour {
     // Set before destroying so a second overlap in the same frame cannot heal twice.
     _collected = true;
 
-    var coll_eff = Instantiate(collect_effect, transform.position, collect_effect.rotation) as Transform;
+    var coll_eff = Instantiate(collect_effect, transform.position, collect_effect.rotation);
     Destroy(coll_eff.gameObject, 2);
 
-    Destroy(base.gameObject);
+    Destroy(gameObject);
   }
 }

@@ -17,18 +17,18 @@ public class SFHoover : MonoBehaviour {
 
   void Start()
   {
-    var col = GetComponentInChildren<SFCollisionNotifier>() as SFCollisionNotifier;
+    var col = GetComponentInChildren<SFCollisionNotifier>();
     col.TriggerEnterHandler = TriggerHandler;
 
     // Set references
-    _crawler = GetComponent<SFCrawler>() as SFCrawler;
-    _animator = GetComponent<Animator>() as Animator;
+    _crawler = GetComponent<SFCrawler>();
+    _animator = GetComponent<Animator>();
 
     // Disable the Effector till we need it
     HooverEffector.enabled = false;
 
     // Disable the effector when this thing dies
-    SFEnemy e = GetComponent<SFEnemy>() as SFEnemy;
+    SFEnemy e = GetComponent<SFEnemy>();
 
     // Dying mid-attack would otherwise leave the pull running.
     e.OnDeath += delegate()
@@ -63,7 +63,7 @@ public class SFHoover : MonoBehaviour {
       return;
     }
 
-    var tentacle = collider.gameObject.GetComponent<SFTentacle>() as SFTentacle;
+    var tentacle = collider.gameObject.GetComponent<SFTentacle>();
     if (tentacle == null) 
     {
       return;

@@ -20,14 +20,14 @@ public class SFKamikazee : MonoBehaviour {
 	
   void Start () 
   {
-    var col = GetComponentInChildren<SFCollisionNotifier>() as SFCollisionNotifier;
+    var col = GetComponentInChildren<SFCollisionNotifier>();
     col.TriggerEnterHandler = HandlerTrigger;
     BoxCollider2D bc2d = col.gameObject.GetComponent<BoxCollider2D>();
 
     _colliderOffset = bc2d.offset;
     
     // Create a bomb guy
-    _enemy = GetComponent<SFEnemy>() as SFEnemy;
+    _enemy = GetComponent<SFEnemy>();
     // Kept unbreakable so a hit cannot remove it before it explodes; re-enabled right before Kill.
     _enemy.IsBreakable = false;
 

@@ -33,7 +33,7 @@ public class SFProjectile : MonoBehaviour {
     {
         if(ExplosionPrefab != null)
         {
-            GameObject explosion = (GameObject)Instantiate(ExplosionPrefab, transform.position, transform.rotation);
+            GameObject explosion = Instantiate(ExplosionPrefab, transform.position, transform.rotation);
             Destroy(explosion, ExplosionDuration);
         }
 

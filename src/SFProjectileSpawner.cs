@@ -88,7 +88,7 @@ public class SFProjectileSpawner : MonoBehaviour {
         Vector3 spawnPosition = SpawnPosition != null ? SpawnPosition.position : this.transform.position;
         Quaternion spawnRotation = SpawnPosition != null ? SpawnPosition.rotation : this.transform.rotation;
 
-        GameObject projectile = (GameObject)Instantiate(SpawnablePrefab, spawnPosition, spawnRotation);
+        GameObject projectile = Instantiate(SpawnablePrefab, spawnPosition, spawnRotation);
         projectile.SetActive(true);
 
         if (OverrideProjectileAnimationSpeed)
