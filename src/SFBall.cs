@@ -43,26 +43,26 @@ public class SFBall : MonoBehaviour {
         Vector3 pos = transform.position - MainCamera.transform.position;
         // Dead zone half-sizes: the camera stays put while the ball is within 0.2 units
         // horizontally and 1 unit vertically of it.
-        const float xPerspective = 0.2f;
-        const float yPerspective = 1f;
+        const float xDeadZone = 0.2f;
+        const float yDeadZone = 1f;
         float targetX = cameraPos.x;
-        if (pos.x > xPerspective)
+        if (pos.x > xDeadZone)
         {
-            targetX = transform.position.x - xPerspective;
+            targetX = transform.position.x - xDeadZone;
         }
-        else if (pos.x < -xPerspective)
+        else if (pos.x < -xDeadZone)
         {
-            targetX = transform.position.x + xPerspective;
+            targetX = transform.position.x + xDeadZone;
         }
 
         float targetY = cameraPos.y;
-        if (pos.y > yPerspective)
+        if (pos.y > yDeadZone)
         {
-            targetY = transform.position.y - yPerspective;
+            targetY = transform.position.y - yDeadZone;
         }
-        if (pos.y < -yPerspective)
+        if (pos.y < -yDeadZone)
         {
-            targetY = transform.position.y + yPerspective;
+            targetY = transform.position.y + yDeadZone;
         }
 
         MainCamera.transform.position = new Vector3(targetX, targetY, cameraPos.z);

@@ -69,16 +69,16 @@ public class SFBoss2 : SFBossBase
 		if (gun == 0)
 		{
 			Transform bulletInstance = Instantiate(bullet, gun1.position, bullet.rotation);
-            SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
+            SFBoss2Bullet bulletScript = bulletInstance.GetComponent<SFBoss2Bullet>();
 			// Random.Range with ints excludes the maximum, so ypos is -1, 0 or 1.
-			scr.ypos = Random.Range(-1, 2);
+			bulletScript.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
 		}
 		else
 		{
 			Transform bulletInstance = Instantiate(bullet, gun2.position, bullet.rotation);
-            SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
-			scr.ypos = Random.Range(-1, 2);
+            SFBoss2Bullet bulletScript = bulletInstance.GetComponent<SFBoss2Bullet>();
+			bulletScript.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
 		}
 		shots++;
@@ -92,8 +92,8 @@ public class SFBoss2 : SFBossBase
 	void Shoot2()
 	{
 		Transform bulletInstance = Instantiate(bullet3, mouthpoint.position, bullet3.rotation);
-        SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
-		scr.ypos = -2;
+        SFBoss2Bullet bulletScript = bulletInstance.GetComponent<SFBoss2Bullet>();
+		bulletScript.ypos = -2;
 		Destroy(bulletInstance.gameObject, 7f);
 		shots++;
 		// After 5 mouth shots, returns the animator to Phase 0.
@@ -108,15 +108,15 @@ public class SFBoss2 : SFBossBase
 		if (gun == 0)
 		{
 			Transform bulletInstance = Instantiate(bulletBG, gunbg1.position, gunbg1.rotation);
-            SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
-			scr.ypos = Random.Range(-1, 2);
+            SFBoss2Bullet bulletScript = bulletInstance.GetComponent<SFBoss2Bullet>();
+			bulletScript.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
 		}
 		else
 		{
 			Transform bulletInstance = Instantiate(bulletBG, gunbg2.position, gunbg2.rotation);
-            SFBoss2Bullet scr = bulletInstance.GetComponent<SFBoss2Bullet>();
-			scr.ypos = Random.Range(-1, 2);
+            SFBoss2Bullet bulletScript = bulletInstance.GetComponent<SFBoss2Bullet>();
+			bulletScript.ypos = Random.Range(-1, 2);
 			Destroy(bulletInstance.gameObject, 7f);
 		}
 		Shake(0.2f);

@@ -47,8 +47,8 @@ public class SFHeartCollectible : MonoBehaviour {
     // Set before destroying so a second overlap in the same frame cannot heal twice.
     _collected = true;
 
-    var coll_eff = Instantiate(collect_effect, transform.position, collect_effect.rotation);
-    Destroy(coll_eff.gameObject, 2);
+    var collectEffect = Instantiate(collect_effect, transform.position, collect_effect.rotation);
+    Destroy(collectEffect.gameObject, 2);
 
     Destroy(gameObject);
   }

@@ -17,8 +17,8 @@ public class SFHoover : MonoBehaviour {
 
   void Start()
   {
-    var col = GetComponentInChildren<SFCollisionNotifier>();
-    col.TriggerEnterHandler = TriggerHandler;
+    var notifier = GetComponentInChildren<SFCollisionNotifier>();
+    notifier.TriggerEnterHandler = TriggerHandler;
 
     // Set references
     _crawler = GetComponent<SFCrawler>();
@@ -28,10 +28,10 @@ public class SFHoover : MonoBehaviour {
     HooverEffector.enabled = false;
 
     // Disable the effector when this thing dies
-    SFEnemy e = GetComponent<SFEnemy>();
+    SFEnemy enemy = GetComponent<SFEnemy>();
 
     // Dying mid-attack would otherwise leave the pull running.
-    e.OnDeath += delegate()
+    enemy.OnDeath += delegate()
       {
         HooverEffector.enabled = false;
       };    

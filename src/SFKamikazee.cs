@@ -20,11 +20,11 @@ public class SFKamikazee : MonoBehaviour {
 	
   void Start () 
   {
-    var col = GetComponentInChildren<SFCollisionNotifier>();
-    col.TriggerEnterHandler = HandlerTrigger;
-    BoxCollider2D bc2d = col.gameObject.GetComponent<BoxCollider2D>();
+    var notifier = GetComponentInChildren<SFCollisionNotifier>();
+    notifier.TriggerEnterHandler = TriggerHandler;
+    BoxCollider2D boxCollider = notifier.gameObject.GetComponent<BoxCollider2D>();
 
-    _colliderOffset = bc2d.offset;
+    _colliderOffset = boxCollider.offset;
     
     // Create a bomb guy
     _enemy = GetComponent<SFEnemy>();
@@ -69,9 +69,9 @@ public class SFKamikazee : MonoBehaviour {
       SFGoo goo = SFGooGlobals.FindGoo();
       // Distance is measured from the collider center, not the pivot, to the goo's average
       // position.
-      float magnitude = (goo.GetAveragePos() - transform.position - _colliderOffset).magnitude;
+      float distance = (goo.GetAveragePos() - transform.position - _colliderOffset).magnitude;
       
-      if (magnitude <= ExplosionRadius)
+      if (distance <= ExplosionRadius)
       {
         goo.Injure();
       }
@@ -99,7 +99,7 @@ public class SFKamikazee : MonoBehaviour {
   /// Handles the trigger.
   /// </summary>
   /// <param name="collider">Collider 2d.</param>
-  private void HandlerTrigger(Collider2D collider)
+  private void TriggerHandler(Collider2D collider)
   {
     if (collider.gameObject.GetComponent<SFTentacle>() != null)
     {

@@ -12,9 +12,9 @@ public class SFRotator : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        SFButtonTriggerTarget eventScript = GetComponent<SFButtonTriggerTarget>();
+        SFButtonTriggerTarget buttonTriggerTarget = GetComponent<SFButtonTriggerTarget>();
         // Needs a SFButtonTriggerTarget on the same object, or this throws.
-        eventScript.TriggerHandler = OnTrigger;
+        buttonTriggerTarget.TriggerHandler = OnTrigger;
 
         _rigidBody = GetComponent<Rigidbody2D>();
 	}

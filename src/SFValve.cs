@@ -21,12 +21,12 @@ public class SFValve : MonoBehaviour
         // closed and 10 is open.
         var angle = transform.rotation.eulerAngles.z;
 
-        var rot = !(angle < 1 || angle > 359);
+        var rotated = !(angle < 1 || angle > 359);
 
         // Effects and objects change only on a transition, not every frame.
-        if (rot != _rotated)
+        if (rotated != _rotated)
         {
-            _rotated = rot;
+            _rotated = rotated;
             
             foreach (var ps in ParticleSystems)
             {
