@@ -34,8 +34,6 @@ public class SFAcid : MonoBehaviour {
             // written at vertnum through vertnum + 2.
             lineren.SetVertexCount(3 + vertnum);
 
-            float j = -1;
-            float top = end.localPosition.y + 1;
             for(int i = 2; i < vertnum; i++)
             {
                 lineren.SetPosition(i, new Vector3(0, (end.localPosition.y - 3) / vertnum * (i - 1), 0));

@@ -186,7 +186,6 @@ public class SFWater : MonoBehaviour {
         // Something left to update?
         _simulatePhysics = false;
         for (int i = 0; i < _numPoints; i++) {
-            float xpos = i * _step;
             // Get the spring force
             float springForce = -SpringTension * _particlePos[i];
             // Update velocity and position
