@@ -137,7 +137,7 @@ public class SFLifeManager : SFSingleton<SFLifeManager>
         return _currentNumberOfTurns;
     }
 
-    public string GetRemaingTimeBeforeTurnRefill()
+    public string GetRemainingTimeBeforeTurnRefill()
     {
         if (!_refillTimerActive || _premium)
             return string.Empty;
@@ -267,10 +267,10 @@ placement: ""video fullscreen interstitial""};
         SFIAPManager.Instance.BuyGooSagaFreeUnlock();
     }
 
-    private void OnVideoCallBack(bool successfull)
+    private void OnVideoCallBack(bool successful)
     {
         SFAdLoadingScreenDialog.GetInstance().Show(false);
-        if (!successfull)
+        if (!successful)
             return;
 
         SFAppMetrica.Instance.ReportEvent("WatchVideo", false);

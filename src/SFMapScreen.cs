@@ -119,14 +119,14 @@ public class SFMapScreen : MonoBehaviour
     /// </summary>
     private void UpdateBackButtonState()
     {
-       bool flag = _pendingAnimation || _pendingFadeout;
+       bool blocked = _pendingAnimation || _pendingFadeout;
 
        if (BackButton != null) 
        {
-          BackButton.GetComponent<Button>().interactable = !flag;
+          BackButton.GetComponent<Button>().interactable = !blocked;
        }
 
-       _navigationScreen.IgnoreInput(flag);
+       _navigationScreen.IgnoreInput(blocked);
     }
 
     // Use this for initialization
@@ -176,17 +176,17 @@ public class SFMapScreen : MonoBehaviour
             btn.OnFocus = OnLevelButtonFocus;
             btn.OnLegAnimationFinishedAction = OnLegAnimationFinishedAction;
 
-            bool status = false;
+            bool locked = false;
 
             if (btn.IsFirstLevel)
             {
-               status = false;
+               locked = false;
                btn.SetLocked(false);
             }
             else
             {
                 // True means locked: no unlocked flag saved, or a demo build past the demo levels.
-                status = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISLevelUnlocked", btn.UniqueId), 0) == 0 || (SFGooGlobals.DemoVersion && btn.LevelIndex > SFGooGlobals.NumberOfDemoLevels);
+                locked = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISLevelUnlocked", btn.UniqueId), 0) == 0 || (SFGooGlobals.DemoVersion && btn.LevelIndex > SFGooGlobals.NumberOfDemoLevels);
 
                 // LevelButtons must be ordered so that LevelButtons[k] has LevelIndex k+1; then
                 // LevelIndex - 2 is the previous level. This needs every non-first level to have
@@ -194,44 +194,44 @@ public class SFMapScreen : MonoBehaviour
                 var prevButton = LevelButtons[btn.LevelIndex - 2];
                 // The next level stays locked on the first completion of its predecessor, so
                 // OnLoaderDisabled can play the unlock animation on it.
-                btn.SetLocked(status || (btn.LevelIndex == selectLockLevel && GetLevelCompletedTimes(prevButton.UniqueId) == 1));
+                btn.SetLocked(locked || (btn.LevelIndex == selectLockLevel && GetLevelCompletedTimes(prevButton.UniqueId) == 1));
             }
 
             if (!btn.IsBossLevel)
             {
-                btn.AttachButton(NormalButtonTemplate, 0, !status);
+                btn.AttachButton(NormalButtonTemplate, 0, !locked);
             }
             else
             {
-                btn.AttachButton(ChallengeButtonTemplate, 0, !status);
+                btn.AttachButton(ChallengeButtonTemplate, 0, !locked);
             }
 
             // Each mode's completion enables the next mode's button: normal enables survival, and
-            // survival (or normal, when there is no survival) enables time trial. flag ends as the
+            // survival (or normal, when there is no survival) enables time trial. modeCompleted ends as the
             // completion of the last mode in that chain, which decides the crystal.
-            bool flag = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISNormalCompleted", btn.UniqueId), 0) == 1;
-            btn.AttachGear(MissionGearTemplate, 0, flag);
-            btn.NormalModeCompleted = flag;
+            bool modeCompleted = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISNormalCompleted", btn.UniqueId), 0) == 1;
+            btn.AttachGear(MissionGearTemplate, 0, modeCompleted);
+            btn.NormalModeCompleted = modeCompleted;
             
             if (btn.HasSurvival)
             {
-                btn.AttachButton(SurvivalButtonTemplate, 1, flag);
+                btn.AttachButton(SurvivalButtonTemplate, 1, modeCompleted);
 
-                flag = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISSurvivalCompleted", btn.UniqueId), 0) == 1;
-                btn.AttachGear(MissionGearTemplate, 1, flag);
-                btn.SurvivalModeCompleted = flag;
+                modeCompleted = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISSurvivalCompleted", btn.UniqueId), 0) == 1;
+                btn.AttachGear(MissionGearTemplate, 1, modeCompleted);
+                btn.SurvivalModeCompleted = modeCompleted;
             }
 
             if(btn.HasTimeTrial)
             {
-                btn.AttachButton(TimeTrialButtonTemplate, 2, flag);
+                btn.AttachButton(TimeTrialButtonTemplate, 2, modeCompleted);
 
-                flag = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISTimeTrialCompleted", btn.UniqueId), 0) == 1;
-                btn.AttachGear(MissionGearTemplate, 2, flag);
-                btn.TimetrialModeCompleted = flag;
+                modeCompleted = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISTimeTrialCompleted", btn.UniqueId), 0) == 1;
+                btn.AttachGear(MissionGearTemplate, 2, modeCompleted);
+                btn.TimetrialModeCompleted = modeCompleted;
             }
 
-            if(flag)
+            if(modeCompleted)
             {
                 crystalCount++;
             }
@@ -239,30 +239,30 @@ public class SFMapScreen : MonoBehaviour
 
         CrystalCountText.text = " x " + crystalCount;
 
-        var lm = SFSingleton<SFLifeManager>.Instance;
-        if(lm != null)
+        var lifeManager = SFSingleton<SFLifeManager>.Instance;
+        if(lifeManager != null)
         {
-          _lifeSystemActive = !lm.IgnoreSystem();
+          _lifeSystemActive = !lifeManager.IgnoreSystem();
           if(_lifeSystemActive)
           {
               BuyTurnsButton.OnClickAction = ShowUpdateTurnsDialog;
-              lm.OnBuyPremiumCompletedAction = delegate()
+              lifeManager.OnBuyPremiumCompletedAction = delegate()
               {
                   ThanksDialogGO.SetActive(true); 
                   NumberOfTurnsGO.SetActive(false);
                   StartScreen.EditorButton.GetComponent<Button>().interactable = true;
               };
 
-              lm.OnVideoNotAvailableAction = delegate()
+              lifeManager.OnVideoNotAvailableAction = delegate()
               {
                   NoAdsDialogGO.SetActive(true); 
               };
 
               // The game-over request is consumed so it shows once.
-              if(lm.ShowGameOverScreen)
+              if(lifeManager.ShowGameOverScreen)
               {
                 ShowUpdateTurnsDialog();
-                lm.ShowGameOverScreen = false;
+                lifeManager.ShowGameOverScreen = false;
               }
           }
           else
@@ -328,19 +328,19 @@ public class SFMapScreen : MonoBehaviour
 
     private void OnGameControllerStateUpdated()
     {
-        var manager = SFSingleton<SFInputManager>.Instance;
-        if (manager == null)
+        var inputManager = SFSingleton<SFInputManager>.Instance;
+        if (inputManager == null)
             return;
 
-        if (!manager.ShowControlsConfigurationDialog())
+        if (!inputManager.ShowControlsConfigurationDialog())
             return;
 
         if (ControlsMenuWindow == null)
             return;
 
-        ControlsMenuWindow.AddController("IS ANDROID TV          : " + manager.isAndroidTv());
-        ControlsMenuWindow.AddController("PENDING CONFIGURATION  : " + manager.GetInputDevice().PendingConfiguration);
-        ControlsMenuWindow.AddController("CONFIGURED FOR SESSION : " + manager.GetInputDevice().ConfiguredForSession);
+        ControlsMenuWindow.AddController("IS ANDROID TV          : " + inputManager.isAndroidTv());
+        ControlsMenuWindow.AddController("PENDING CONFIGURATION  : " + inputManager.GetInputDevice().PendingConfiguration);
+        ControlsMenuWindow.AddController("CONFIGURED FOR SESSION : " + inputManager.GetInputDevice().ConfiguredForSession);
         ControlsMenuWindow.Activate();
     }
 
@@ -353,13 +353,13 @@ public class SFMapScreen : MonoBehaviour
 
         if(_lifeSystemActive)
         {
-          var lm = SFSingleton<SFLifeManager>.Instance;
-          if(lm != null)
+          var lifeManager = SFSingleton<SFLifeManager>.Instance;
+          if(lifeManager != null)
           {
-            RefillTimerText.text = lm.GetRemaingTimeBeforeTurnRefill();
+            RefillTimerText.text = lifeManager.GetRemainingTimeBeforeTurnRefill();
             // An empty refill timer means turns are full, so the full label is shown instead.
             FullText.gameObject.SetActive(RefillTimerText.text.Length == 0);
-            NumberOfTurnsText.text = ""+lm.GetNumberOfCurrentTurns();
+            NumberOfTurnsText.text = ""+lifeManager.GetNumberOfCurrentTurns();
           }
         }
 
@@ -503,28 +503,28 @@ public class SFMapScreen : MonoBehaviour
                 PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISNumTimesLevelCompleted", button.UniqueId), (int)timesCompleted);
             }
 
-            var m1 = SoomlaLevelUp.GetMission("CollectibleMission" + button.UniqueId);
-            if (m1 != null)
+            var collectibleMission = SoomlaLevelUp.GetMission("CollectibleMission" + button.UniqueId);
+            if (collectibleMission != null)
             {
-                PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISNormalCompleted", button.UniqueId), m1.IsCompleted() ? 1 : 0);
+                PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISNormalCompleted", button.UniqueId), collectibleMission.IsCompleted() ? 1 : 0);
             }
 
             if (button.HasSurvival)
             {
-                var m2 = SoomlaLevelUp.GetMission("SurvivalMission" + button.UniqueId);
-                if (m2 != null)
+                var survivalMission = SoomlaLevelUp.GetMission("SurvivalMission" + button.UniqueId);
+                if (survivalMission != null)
                 {
-                    Debug.Log("survivalmission"+button.UniqueId+" completed="+m2.IsCompleted());
-                    PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISSurvivalCompleted", button.UniqueId), m2.IsCompleted() ? 1 : 0);
+                    Debug.Log("survivalmission"+button.UniqueId+" completed="+survivalMission.IsCompleted());
+                    PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISSurvivalCompleted", button.UniqueId), survivalMission.IsCompleted() ? 1 : 0);
                 }
             }
 
             if (button.HasTimeTrial)
             {
-                var m3 = SoomlaLevelUp.GetMission("TimeTrialMission" + button.UniqueId);
-                if (m3 != null)
+                var timeTrialMission = SoomlaLevelUp.GetMission("TimeTrialMission" + button.UniqueId);
+                if (timeTrialMission != null)
                 {
-                    PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISTimeTrialCompleted", button.UniqueId), m3.IsCompleted() ? 1 : 0);
+                    PlayerPrefs.SetInt(SFGooGlobals.GetPrefId("PISTimeTrialCompleted", button.UniqueId), timeTrialMission.IsCompleted() ? 1 : 0);
                 }
             }
         }
@@ -810,22 +810,22 @@ public class SFMapScreen : MonoBehaviour
 
     public static bool HasCrystal(int uniqueId)
     {
-        var o1 = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISNormalCompleted", uniqueId), 0) == 1;
-        var o2 = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasSurvival", uniqueId), 0) == 1;
-        var o3 = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISSurvivalCompleted", uniqueId), 0) == 1;
-        var o4 = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasTimeTrial", uniqueId), 0) == 1;
-        var o5 = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISTimeTrialCompleted", uniqueId), 0) == 1;
+        var normalCompleted = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISNormalCompleted", uniqueId), 0) == 1;
+        var hasSurvival = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasSurvival", uniqueId), 0) == 1;
+        var survivalCompleted = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISSurvivalCompleted", uniqueId), 0) == 1;
+        var hasTimeTrial = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasTimeTrial", uniqueId), 0) == 1;
+        var timeTrialCompleted = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PISTimeTrialCompleted", uniqueId), 0) == 1;
 
         // A level has a crystal when normal mode is done, plus survival and time trial when the
         // level has them. PIM keys that are absent read as 0, meaning the mode is absent.
-        return o1 && (!o2 || o3) && (!o4 || o5);
+        return normalCompleted && (!hasSurvival || survivalCompleted) && (!hasTimeTrial || timeTrialCompleted);
     }
 
     public static int GetCrystalCount()
     {
         // -1 means SetupSoomlaWorld never ran; the loop is then skipped and the count is 0.
         int numLevels = PlayerPrefs.GetInt("PIMNumLevels", -1);
-        int stars = 0;
+        int crystalCount = 0;
         for (int i = 0; i < numLevels; i++)
         {
             int uniqueId = PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMLevelUniqueId", i), -1);
@@ -835,36 +835,36 @@ public class SFMapScreen : MonoBehaviour
                 continue;
             }
             if (HasCrystal(uniqueId))
-                stars++;
+                crystalCount++;
         }
-        return stars;
+        return crystalCount;
     }
         
     private void FocusCamera(SFLevelButton levelButton, UnityAction afterFocusHandler = null, UnityAction endHandler = null)
     {
-        float tx, ty;
-        GetButtonNormalizedScrollPosition(levelButton, out tx, out ty);
+        float targetX, targetY;
+        GetButtonNormalizedScrollPosition(levelButton, out targetX, out targetY);
 
-        float sx = ScrollRect.horizontalNormalizedPosition;
-        float sy = ScrollRect.verticalNormalizedPosition;
+        float startX = ScrollRect.horizontalNormalizedPosition;
+        float startY = ScrollRect.verticalNormalizedPosition;
         
-        float sz = MainCamera.transform.position.z;
-        float tz = (Application.isMobilePlatform ? SFSingleton<SFNavigationManager>.Instance.MobileFocus : SFSingleton<SFNavigationManager>.Instance.PcFocus);
+        float startZ = MainCamera.transform.position.z;
+        float targetZ = (Application.isMobilePlatform ? SFSingleton<SFNavigationManager>.Instance.MobileFocus : SFSingleton<SFNavigationManager>.Instance.PcFocus);
 
         SFTimerManager.GetInstance().AddAnimator(0, 1, 0.5f, delegate (float val)
         {
-            var dt = Mathf.Clamp(Mathf.Lerp(sx, tx, val), 0f, 1f);
+            var scrollX = Mathf.Clamp(Mathf.Lerp(startX, targetX, val), 0f, 1f);
             // Aims 0.02 below the button. Both axes are clamped because the computed target can
             // leave 0..1.
-            var dy = Mathf.Clamp(Mathf.Lerp(sy, ty - 0.02f, val), 0f, 1f);
+            var scrollY = Mathf.Clamp(Mathf.Lerp(startY, targetY - 0.02f, val), 0f, 1f);
 
             if (ScrollRect != null)
             {
-                ScrollRect.horizontalNormalizedPosition = dt;
-                ScrollRect.verticalNormalizedPosition = dy;
+                ScrollRect.horizontalNormalizedPosition = scrollX;
+                ScrollRect.verticalNormalizedPosition = scrollY;
             }
 
-            MainCamera.transform.position = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y, Mathf.Lerp(sz, tz, val));
+            MainCamera.transform.position = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y, Mathf.Lerp(startZ, targetZ, val));
             
             if (val == 1)
             {
