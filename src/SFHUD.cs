@@ -186,17 +186,17 @@ public class SFHUD : MonoBehaviour
 
 	private void SetOnScreenControlsState()
 	{
-		SFInputManager instance = SFInputManager.Instance;
-		if (instance == null)
+		SFInputManager inputManager = SFInputManager.Instance;
+		if (inputManager == null)
 		{
 			return;
 		}
-		SFInputDevice inputDevice = instance.GetInputDevice();
+		SFInputDevice inputDevice = inputManager.GetInputDevice();
 		bool controllerAttached = inputDevice != null && inputDevice.ControllerType != SFControllerType.None && inputDevice.ControllerType != SFControllerType.Keyboard;
-		bool showOnScreenButtons = !controllerAttached && !instance.IsStandAloneBuild() && !instance.isAndroidTv();
+		bool showOnScreenButtons = !controllerAttached && !inputManager.IsStandAloneBuild() && !inputManager.isAndroidTv();
 		// When the configuration dialog opens, any pause is resumed first, then gameplay is muted
 		// and blocked. The dialog's close callback undoes the block.
-		if (instance.ShowControlsConfigurationDialog())
+		if (inputManager.ShowControlsConfigurationDialog())
 		{
 			if (this.Paused)
 			{
@@ -255,14 +255,14 @@ public class SFHUD : MonoBehaviour
 	{
 		if (!useParameter)
 		{
-			SFInputManager instance = SFInputManager.Instance;
-			if (instance == null)
+			SFInputManager inputManager = SFInputManager.Instance;
+			if (inputManager == null)
 			{
 				return;
 			}
-			SFInputDevice inputDevice = instance.GetInputDevice();
+			SFInputDevice inputDevice = inputManager.GetInputDevice();
 			bool controllerAttached = inputDevice != null && inputDevice.ControllerType != SFControllerType.None && inputDevice.ControllerType != SFControllerType.Keyboard;
-			showOnScreenButtons = (!controllerAttached && !instance.IsStandAloneBuild() && !instance.isAndroidTv());
+			showOnScreenButtons = (!controllerAttached && !inputManager.IsStandAloneBuild() && !inputManager.isAndroidTv());
 		}
 		Image jumpImage = this.JumpButton.GetComponentInChildren<Image>(true);
 		jumpImage.enabled = showOnScreenButtons;
@@ -277,19 +277,19 @@ public class SFHUD : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The parameter name is misleading: true means the controls menu is opening, so HUD input,
+	/// True means the controls menu is opening, so HUD input,
 	/// raycasts and the health bar are turned off, music is lowered and gameplay pause is
 	/// broadcast.
 	/// </summary>
-	private void OnControlsMenuStateChanged(bool controllerAttached)
+	private void OnControlsMenuStateChanged(bool menuOpen)
 	{
-		this.ButtonHandler.SetIgnoreInputState(controllerAttached);
-		this.VirtualPadLeft.SetIgnoreInputState(controllerAttached);
-		this.UpdateHealthBarActiveState(!controllerAttached);
+		this.ButtonHandler.SetIgnoreInputState(menuOpen);
+		this.VirtualPadLeft.SetIgnoreInputState(menuOpen);
+		this.UpdateHealthBarActiveState(!menuOpen);
 		CanvasGroup canvasGroup = base.GetComponent<CanvasGroup>();
-		canvasGroup.interactable = !controllerAttached;
-		canvasGroup.blocksRaycasts = !controllerAttached;
-		if (!controllerAttached)
+		canvasGroup.interactable = !menuOpen;
+		canvasGroup.blocksRaycasts = !menuOpen;
+		if (!menuOpen)
 		{
 			SFSingleton<SFMusicThemeManager>.Instance.RaiseVolume();
 		}
@@ -297,7 +297,7 @@ public class SFHUD : MonoBehaviour
 		{
 			SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
 		}
-		SFEventDelegator.Broadcast(SFEventType.GameplayPause, controllerAttached);
+		SFEventDelegator.Broadcast(SFEventType.GameplayPause, menuOpen);
 	}
 
 	private void Update()
@@ -364,7 +364,7 @@ public class SFHUD : MonoBehaviour
 			{
 				this.goo.CollectibleCount,
 				"/",
-				(int)((float)this.goo.TotalCollectibleCount * 0.8f)
+				(int)(this.goo.TotalCollectibleCount * 0.8f)
 			});
 		}
 		// The collectible counter animation ends 5 seconds after the last pickup; each new pickup
@@ -729,7 +729,7 @@ public class SFHUD : MonoBehaviour
 				int requiredCollectibles = 80 * this.goo.TotalCollectibleCount / 100;
 				if (animFinishedAction != null)
 				{
-					collectibleScore.SetTempScore((double)((!this.goo.Flawless) ? 0 : 100));
+					collectibleScore.SetTempScore((!this.goo.Flawless) ? 0 : 100);
 				}
 				else
 				{
@@ -737,7 +737,7 @@ public class SFHUD : MonoBehaviour
 					// With 20 required and 15 collected it gives 75, and it can exceed 100 when
 					// more than the target is collected.
 					int percentage = 100 * this.goo.CollectibleCount / requiredCollectibles;
-					collectibleScore.SetTempScore((double)percentage);
+					collectibleScore.SetTempScore(percentage);
 				}
 			}
 			else if (SFGooGlobals.GooPlayMode == SFGooPlayMode.Survival)
@@ -747,7 +747,7 @@ public class SFHUD : MonoBehaviour
 			else if (SFGooGlobals.GooPlayMode == SFGooPlayMode.TimeTrial && !runOutOfTime)
 			{
 				float elapsed = UnityEngine.Time.time - SFGooGlobals.LevelStartTime;
-				timeTrialScore.SetTempScore((double)elapsed);
+				timeTrialScore.SetTempScore(elapsed);
 			}
 			// Ending the level happens after all temp scores are set, so the stored results
 			// include this run's values.
@@ -1024,11 +1024,11 @@ public class SFHUD : MonoBehaviour
 		}
 		else if (SFGooGlobals.GooPlayMode == SFGooPlayMode.Survival)
 		{
-			string key2 = "AchSurvivalist" + SFGooGlobals.LevelIndex;
-			bool unlocked2 = UnityEngine.PlayerPrefs.GetInt(key2, 0) == 1;
-			if (!unlocked2 && this.goo.Flawless)
+			string key = "AchSurvivalist" + SFGooGlobals.LevelIndex;
+			bool unlocked = UnityEngine.PlayerPrefs.GetInt(key, 0) == 1;
+			if (!unlocked && this.goo.Flawless)
 			{
-				UnityEngine.PlayerPrefs.SetInt(key2, 1);
+				UnityEngine.PlayerPrefs.SetInt(key, 1);
 				SFPlatformAchievementsManager.GetInstance().IncrementSteamStat("StatSurvivalist");
 				SFPlatformAchievementsManager.GetInstance().IncrementAchievement("Survivalist1");
 				SFPlatformAchievementsManager.GetInstance().IncrementAchievement("Survivalist2");
@@ -1039,13 +1039,13 @@ public class SFHUD : MonoBehaviour
 		{
 			float elapsed = UnityEngine.Time.time - SFGooGlobals.LevelStartTime;
 			float timeTrialSecs = UnityEngine.PlayerPrefs.GetFloat(SFGooGlobals.GetPrefId("PIMTimeTrialSecs", SFGooGlobals.LevelIndex), 10f);
-			string key3 = "AchSpeedDemon" + SFGooGlobals.LevelIndex;
-			bool unlocked3 = UnityEngine.PlayerPrefs.GetInt(key3, 0) == 1;
+			string key = "AchSpeedDemon" + SFGooGlobals.LevelIndex;
+			bool unlocked = UnityEngine.PlayerPrefs.GetInt(key, 0) == 1;
 			// Speed Demon needs the level to be finished more than 10 seconds under the stored
 			// limit: with a 60 second limit, 49.9 seconds qualifies.
-			if (!unlocked3 && timeTrialSecs - elapsed > 10f)
+			if (!unlocked && timeTrialSecs - elapsed > 10f)
 			{
-				UnityEngine.PlayerPrefs.SetInt(key3, 1);
+				UnityEngine.PlayerPrefs.SetInt(key, 1);
 				SFPlatformAchievementsManager.GetInstance().IncrementSteamStat("StatSpeedDemon");
 				SFPlatformAchievementsManager.GetInstance().IncrementAchievement("SpeedDemon1");
 				SFPlatformAchievementsManager.GetInstance().IncrementAchievement("SpeedDemon2");
@@ -1056,16 +1056,16 @@ public class SFHUD : MonoBehaviour
 
 	private void OnNumberOfTurnsUpdated()
 	{
-		SFLifeManager instance = SFLifeManager.Instance;
-		if (instance != null)
+		SFLifeManager lifeManager = SFLifeManager.Instance;
+		if (lifeManager != null)
 		{
-			if (!instance.IgnoreSystem())
+			if (!lifeManager.IgnoreSystem())
 			{
 				// The turn counter sits right of the heart row, at 35 units per slot plus 30:
 				// three slots place it at x = 135.
-				float offsetX = (float)(SFHUD.CurrentMaxHealthSlots * 35 + 30);
+				float offsetX = SFHUD.CurrentMaxHealthSlots * 35 + 30;
 				this.NumberOfTurnsText.transform.localPosition = new Vector3(offsetX, this.NumberOfTurnsText.transform.localPosition.y, this.NumberOfTurnsText.transform.localPosition.z);
-				this.NumberOfTurnsText.text = "x " + instance.GetNumberOfCurrentTurns();
+				this.NumberOfTurnsText.text = "x " + lifeManager.GetNumberOfCurrentTurns();
 				this.show_hearts = true;
 				this.hearts_time = UnityEngine.Time.time;
 				this.anim.SetTrigger("hearts");
