@@ -162,14 +162,14 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
 		else
 		{
 			// Copied because _currentLeg is incremented below before the 0.7 s timer runs.
-			var tempCurrentLeg = _currentLeg;
+			var legIndex = _currentLeg;
             SFTimerManager.GetInstance().AddTimer(0.7f, () =>
 			{
 				if (this == null)
 				{
 					return;
 				}
-				Legs[tempCurrentLeg].gameObject.SetActive(true);
+				Legs[legIndex].gameObject.SetActive(true);
 			}, true, string.Empty);
 		}
 
@@ -210,7 +210,7 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
 	/// Each call adds one leg to the count used by ExtendNextLeg; calling twice for one slot counts
 	/// that slot twice.
 	/// </summary>
-	public void AttachButton( GameObject obj, int slotIndex, bool interactable )
+	public void AttachButton( GameObject template, int slotIndex, bool interactable )
 	{
 		if (ButtonSlots.Length == 0)
 		{
@@ -220,13 +220,13 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
         // Slot rotation is reset before the clone is parented under it.
         ButtonSlots[slotIndex].transform.rotation = Quaternion.Euler(0, 0, 0);
 
-        GameObject bObj = GameObject.Instantiate(obj);
-        bObj.transform.SetParent(ButtonSlots[slotIndex]);
-        bObj.transform.localPosition = Vector3.zero;
-        bObj.transform.localScale = new Vector3(1, 1, 1);
-        bObj.SetActive(true);
+        GameObject buttonObject = GameObject.Instantiate(template);
+        buttonObject.transform.SetParent(ButtonSlots[slotIndex]);
+        buttonObject.transform.localPosition = Vector3.zero;
+        buttonObject.transform.localScale = new Vector3(1, 1, 1);
+        buttonObject.SetActive(true);
         
-		SFTheButton theButton = bObj.GetComponent<SFTheButton>();
+		SFTheButton theButton = buttonObject.GetComponent<SFTheButton>();
 		if( theButton != null )
 		{
 			// The captured slotIndex tells the listener which option was pressed.
@@ -236,13 +236,13 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
 			};
 		}
 
-		Button button = bObj.GetComponent<Button>();
+		Button button = buttonObject.GetComponent<Button>();
         button.interactable = interactable;
         _numLegsAvailable++;
 
         SFSelectableConfig config = new SFSelectableConfig();
-        config.Object = bObj;
-        config.Name = bObj.name;
+        config.Object = buttonObject;
+        config.Name = buttonObject.name;
         config.Type = SFSelectableObjectType.Focusable;
         config.Interactable = interactable;
 
@@ -252,20 +252,20 @@ public class SFLevelButton : MonoBehaviour, IPointerClickHandler
         }
     }
 
-	public void AttachGear( GameObject obj, int slotIndex, bool active )
+	public void AttachGear( GameObject template, int slotIndex, bool active )
 	{
 		if (GearSlots.Length == 0)
 		{
             return;
         }
 
-        GameObject gObj = GameObject.Instantiate(obj);
-        gObj.transform.SetParent(GearSlots[slotIndex]);
-        gObj.transform.localPosition = Vector3.zero;
-        gObj.transform.localScale = new Vector3(1, 1, 1);
-        gObj.SetActive(true);
+        GameObject gearObject = GameObject.Instantiate(template);
+        gearObject.transform.SetParent(GearSlots[slotIndex]);
+        gearObject.transform.localPosition = Vector3.zero;
+        gearObject.transform.localScale = new Vector3(1, 1, 1);
+        gearObject.SetActive(true);
 
-        Animator animator = gObj.GetComponent<Animator>();
+        Animator animator = gearObject.GetComponent<Animator>();
         animator.SetBool("IsActive", active);
 
     }
