@@ -12,9 +12,9 @@ public class SFInGameMessage : MonoBehaviour {
   public static void ShowMessage(string tag)
   {
     var prefab = Resources.Load("InGameMessage");
-    var obj = Instantiate(prefab) as GameObject;
-    var comp = obj.GetComponent<SFInGameMessage>() as SFInGameMessage;
-    comp.SetText(tag);
+    var messageObject = Instantiate(prefab) as GameObject;
+    var message = messageObject.GetComponent<SFInGameMessage>();
+    message.SetText(tag);
   }
 
   public void Awake()
