@@ -109,8 +109,7 @@ public class SFControlsMenu : MonoBehaviour
         _consumingInput = false;
         for (int i = 0; i < Controls.Length; i++)
         {
-            GameObject obj = Controls[i].HighlightedObject;
-            obj.SetActive(false);
+            Controls[i].HighlightedObject.SetActive(false);
         }
 
         _activeControlAction = SFControlGameAction.JumpConfirm;
@@ -135,9 +134,9 @@ public class SFControlsMenu : MonoBehaviour
     private void OnDefaultsButtonClickAction()
     {
         // The screen is reset only when the input manager reports defaults restored.
-        bool res = SFSingleton<SFInputManager>.Instance.RestoreDefaults();
+        bool restored = SFSingleton<SFInputManager>.Instance.RestoreDefaults();
 
-        if (!res)
+        if (!restored)
         {
             return;
         }
@@ -163,7 +162,7 @@ public class SFControlsMenu : MonoBehaviour
         SetMappingText();
     }
 
-    public void ConsumeInput(KeyCode keyCode, string axisCode, bool IsAxis, float value)
+    public void ConsumeInput(KeyCode keyCode, string axisCode, bool isAxis, float value)
     {
         // Set true until the delayed step ends, so callers can ignore further input meanwhile.
         _consumingInput = true;
@@ -172,13 +171,13 @@ public class SFControlsMenu : MonoBehaviour
         SFTimerManager.GetInstance().RemoveTimer("mappingTimer");
         SFControlsMenu.SFControl control = Controls[_activeControlActionIndex];
         // Only axis input can be inverted; a button value never sets it.
-        var isInverted = IsAxis && ((control.ForceInvertOnNegativeInput && value < 0) || (control.ForceInvertOnPositiveInput && value > 0));
+        var isInverted = isAxis && ((control.ForceInvertOnNegativeInput && value < 0) || (control.ForceInvertOnPositiveInput && value > 0));
         // Indexing overwrites, so remapping the same action keeps only the latest input.
         _pendingUpdates[_activeControlAction] = new SFControlMapping { 
                                         ControlActionType = _activeControlAction,
                                         KeyCodeAxis = axisCode, 
                                         KeyCodeButton = keyCode, 
-                                        IsAxis = IsAxis, 
+                                        IsAxis = isAxis, 
                                         IsInverted = isInverted,
                                         NegativeAxis = value < 0
                                         };
@@ -245,8 +244,7 @@ public class SFControlsMenu : MonoBehaviour
             SetMappingText();
             for (int i = 0; i < Controls.Length; i++)
             {
-                GameObject obj = Controls[i].HighlightedObject;
-                obj.SetActive(i == 0);
+                Controls[i].HighlightedObject.SetActive(i == 0);
             }
         }
 
@@ -277,7 +275,7 @@ public class SFControlsMenu : MonoBehaviour
         }, false);
     }
 
-    public bool ControlAssignementActive()
+    public bool ControlAssignmentActive()
     {
         return _controlAssignmentActive;
     }
@@ -297,11 +295,11 @@ public class SFControlsMenu : MonoBehaviour
     /// Opens the menu, optionally to call back when it is closed with Back, and starts assignment
     /// straight away.
     /// </summary>
-    public void Activate(Action OnAssignedCompleted = null)
+    public void Activate(Action onAssignedCompleted = null)
     {
 		gameObject.active = true;
 
-        _onAssignedCompleted = OnAssignedCompleted;
+        _onAssignedCompleted = onAssignedCompleted;
 
         if (OptionsMenu != null)
         {

@@ -16,7 +16,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
     private SFControllerConfiguration _currentControllerDefaultConfiguration = null;
     private Dictionary<string, SFInputDeviceProfile> _inputDevicesProfiles = new Dictionary<string, SFInputDeviceProfile>();
     private SFControllerConfiguration[] _defaultControllersConfiguration = null;
-    private bool _initiliazed = false;
+    private bool _initialized = false;
     private SFInputDevice _inputDevice = null;
     private SFInputDevice _keyboardInputDevice = null;
     private List<string> _connectedControllers = new List<string>();
@@ -44,7 +44,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
     private void Initialize()
     {
         // Check initialization
-        if (_initiliazed)
+        if (_initialized)
         {
             SFDebug.Log("Already initialized");
             return;
@@ -71,7 +71,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
         {
             SFDebug.LogError("Game Controls prefab : GameControls could not be found");
 
-            _initiliazed = true;
+            _initialized = true;
             return;
         }
 
@@ -80,7 +80,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
         {
             SFDebug.LogError("Game Controls prefab : GameControls contains no control configuration manager.");
 
-            _initiliazed = true;
+            _initialized = true;
             return;
         }
 
@@ -89,7 +89,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
         {
             SFDebug.LogError("Game Controls prefab : GameControls does not contain any controller configuration.");
 
-            _initiliazed = true;
+            _initialized = true;
             return;
         }
 
@@ -129,7 +129,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
             LoadInputDeviceProfilePersistence(inputDeviceProfile);
         }
 
-        _initiliazed = true;
+        _initialized = true;
 
         switch (_runningPlatform)
         {
@@ -262,7 +262,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     private void ConfigureInputDevice(SFInputDeviceProfile inputDeviceProfile)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return;
 
         // Configure input device
@@ -285,7 +285,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
     // Update is called once per frame
     void Update ()
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return;
 
         PollForControllers();
@@ -297,11 +297,11 @@ public class SFInputManager : SFSingleton<SFInputManager>
         if (navigationManager == null)
             return;
 
-        SFControlsMenu inGameControlMenu = navigationManager.GetControlsMenu() as SFControlsMenu;
+        SFControlsMenu inGameControlMenu = navigationManager.GetControlsMenu();
         if (inGameControlMenu == null)
             return;
 
-        if (inGameControlMenu.ControlAssignementActive() == false)
+        if (inGameControlMenu.ControlAssignmentActive() == false)
             return;
 
         if (inGameControlMenu.ConsumingInput() == true)
@@ -383,7 +383,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
     
     public bool RestoreDefaults()
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return false;
 
         // Restore default for current control scheme.
@@ -426,7 +426,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public SFInputDevice GetInputDevice()
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return null;
 
         if (_inputDevice == null)
@@ -437,7 +437,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public string GetInputDeviceDisplayName()
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return "NONE";
 
         if (_inputDevice == null)
@@ -448,7 +448,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public bool IsInputDeviceKeyboard()
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return false;
 
         if (_inputDevice == null)
@@ -480,7 +480,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public bool HasValidInputDevice()
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return false;
 
         if (_inputDevice == null)
@@ -494,7 +494,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public void UpdateMappings(Dictionary<SFControlGameAction, SFControlMapping> pendingUpdates)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return;
 
         if (_inputDevice == null)
@@ -535,7 +535,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public float ExecuteAction(SFControlGameAction actionType, bool navigationScreen = false, SFNavigationOrientation orientation = SFNavigationOrientation.None)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return 0.0f;
 
         if (_inputDevice == null)
@@ -559,7 +559,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public string GetKeyCode(SFControlGameAction controlActionType)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return string.Empty;
 
         if (_inputDevice == null)
@@ -611,7 +611,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
     /// <returns></returns>
     public Sprite[] GetKeyCodeControllerButtonImage(string keyCode, bool isAxis, bool isNegativeDirection)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return null;
 
         if (keyCode == null)
@@ -661,7 +661,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public SFControlMapping GetControlMapping(SFControlGameAction controlActionType)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return null;
 
         if (_inputDevice == null)
@@ -678,7 +678,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
     public SFControlMapping GetControlMapping(string keyCode)
     {
-        if (_initiliazed == false)
+        if (_initialized == false)
             return null;
 
         if (_inputDevice == null)
@@ -895,13 +895,13 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
         foreach(string axisName in axisNames)
         {
-            float temp = Input.GetAxis(axisName);
-            if (Mathf.Abs(temp) > 0.01f)
+            float axisValue = Input.GetAxis(axisName);
+            if (Mathf.Abs(axisValue) > 0.01f)
             {
                 if (vertical && InvertUIYAxis)
-                    return -temp;
+                    return -axisValue;
 
-                return temp;
+                return axisValue;
             }
         }
 

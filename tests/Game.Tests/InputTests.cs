@@ -157,7 +157,7 @@ public class InputTests : GameTest
 		menu.Activate();
 		Host.TapKey(KeyCode.JoystickButton5);
 		Host.RunSeconds(0.6f);
-		Assert.False(menu.ControlAssignementActive());
+		Assert.False(menu.ControlAssignmentActive());
 		Assert.Equal("JoystickButton5", menu.ButtonNameTex.text);
 		Host.PressKey(KeyCode.JoystickButton5);
 		Host.Step();
