@@ -70,8 +70,8 @@ public class SFButtonHandler
                 Touch touch = Input.touches[j];
 
                 RectTransform rectTransform = Buttons[i].GetComponent<RectTransform>();
-                Vector2 inside              = rectTransform.InverseTransformPoint(touch.position);
-                if (rectTransform.rect.Contains(inside))
+                Vector2 localPoint          = rectTransform.InverseTransformPoint(touch.position);
+                if (rectTransform.rect.Contains(localPoint))
                 {
                     // A touch counts if the button was already down, the touch began on it, or
                     // sliding in from outside is allowed.
@@ -218,14 +218,14 @@ public class SFButtonHandler
         return result;
     }
 
-    public void SetMapping(Button button, KeyCode[] codes, bool isLockable, bool allowSlideFromOutisde = true, bool MovementKeyPositive = false, bool MovementKeyNegative = false)
+    public void SetMapping(Button button, KeyCode[] codes, bool isLockable, bool allowSlideFromOutside = true, bool movementKeyPositive = false, bool movementKeyNegative = false)
     {
         int index = GetButtonIndex(button);
         _buttonStates[index].Mappings = codes;
         _buttonStates[index].IsLockable = isLockable;
-        _buttonStates[index].MovementKeyPositive = MovementKeyPositive;
-        _buttonStates[index].MovementKeyNegative = MovementKeyNegative;
-        _buttonStates[index].AllowSlideFromOutside = allowSlideFromOutisde;
+        _buttonStates[index].MovementKeyPositive = movementKeyPositive;
+        _buttonStates[index].MovementKeyNegative = movementKeyNegative;
+        _buttonStates[index].AllowSlideFromOutside = allowSlideFromOutside;
     }
 
     public SFButtonState GetButtonState(Button button)

@@ -61,9 +61,9 @@ public class SFControlsHandler
             for (int j = 0; j < Input.touches.Length; j++)
             {
                 var touch = Input.touches[j];
-                var rt = _buttons[i].GetComponent<RectTransform>();
-                Vector2 localP = rt.InverseTransformPoint(touch.position);
-                if (rt.rect.Contains(localP))
+                var rectTransform = _buttons[i].GetComponent<RectTransform>();
+                Vector2 localPoint = rectTransform.InverseTransformPoint(touch.position);
+                if (rectTransform.rect.Contains(localPoint))
                 {
                     // A touch counts if the button is already held, the touch began inside it, or
                     // sliding in from outside is allowed.
