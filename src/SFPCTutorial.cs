@@ -12,7 +12,7 @@ public class SFPCTutorial : MonoBehaviour
 	public Animator anim;
     public Text TipText;
 
-    private float active;
+    private float _lastTriggerTime;
 
     /// <summary>
     /// Reps and Actions are parallel arrays: Reps[i] is replaced by the binding of Actions[i], so
@@ -47,13 +47,13 @@ public class SFPCTutorial : MonoBehaviour
             return;
         }
 
-        var Locaize = TipText.GetComponent<LELocalize>();
-        if (Locaize == null)
+        var localize = TipText.GetComponent<LELocalize>();
+        if (localize == null)
         {
             return;
         }
 
-        Locaize.OnLocalizedStringChanged = delegate (string text)
+        localize.OnLocalizedStringChanged = delegate (string text)
         {
             for(int i=0; i<Reps.Length; i++)
             {
@@ -66,11 +66,11 @@ public class SFPCTutorial : MonoBehaviour
                 }
                 
                 string sub = string.Empty;
-                var ControlMapping = SFInputManager.Instance.GetKeyboardControlMapping(Actions[i]);
-                if (ControlMapping != null)
+                var controlMapping = SFInputManager.Instance.GetKeyboardControlMapping(Actions[i]);
+                if (controlMapping != null)
                 {
                     // With no mapping the token is removed and nothing is shown in its place.
-                    sub = "(" + ControlMapping.KeyCodeButton + ")";
+                    sub = "(" + controlMapping.KeyCodeButton + ")";
                 }
 
                 text = text.Substring(0, pos) + sub + text.Substring(pos + Reps[i].Length);
@@ -83,9 +83,9 @@ public class SFPCTutorial : MonoBehaviour
     {
         // Hides the hint 0.5 s after the last trigger contact; -1 marks it as already hidden so
         // SetBool is not repeated.
-        if (active > -1 && active + 0.5f < Time.time)
+        if (_lastTriggerTime > -1 && _lastTriggerTime + 0.5f < Time.time)
         {
-            active = -1f;
+            _lastTriggerTime = -1f;
             anim.SetBool("Active", false);
         }
     }
@@ -95,7 +95,7 @@ public class SFPCTutorial : MonoBehaviour
         if (coll.gameObject.layer == 8) //PLAYER LAYER
         {
             anim.SetBool("Active", true);
-            active = Time.time;
+            _lastTriggerTime = Time.time;
         }
     }
 }

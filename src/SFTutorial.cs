@@ -131,9 +131,9 @@ public class SFTutorial : MonoBehaviour {
 
         // Fades out, but leaves active, any other tutorial that is fully shown. Once the delay
         // ends, the timer below deactivates all of them.
-        foreach (var go in _tutorials) {
-            if (go != tutorial && go.UiCanvas.gameObject.activeSelf && go.UiGroup.alpha == 1.0f) {
-                go.Hide(false);
+        foreach (var other in _tutorials) {
+            if (other != tutorial && other.UiCanvas.gameObject.activeSelf && other.UiGroup.alpha == 1.0f) {
+                other.Hide(false);
             }
         }
 
@@ -143,9 +143,9 @@ public class SFTutorial : MonoBehaviour {
             tutorial._onFinishedAction = onFinishedAction;
             tutorial.Show();
 
-            foreach (var go in _tutorials) {
-                if (go != tutorial && go.UiCanvas.gameObject.activeSelf) {
-                    go.UiCanvas.gameObject.SetActive(false);
+            foreach (var other in _tutorials) {
+                if (other != tutorial && other.UiCanvas.gameObject.activeSelf) {
+                    other.UiCanvas.gameObject.SetActive(false);
                 }
             }
         }, true, string.Empty);
@@ -163,8 +163,8 @@ public class SFTutorial : MonoBehaviour {
     /// True while any registered canvas is active, including one that is still fading.
     /// </summary>
     public static bool IsTutorialActive() {
-        foreach (var go in _tutorials) {
-            if (go.UiCanvas.gameObject.activeSelf) {
+        foreach (var tutorial in _tutorials) {
+            if (tutorial.UiCanvas.gameObject.activeSelf) {
                 return true;
             }
         }
