@@ -358,7 +358,7 @@ public class SFOfferList : MonoBehaviour {
         foreach (var shopItemElement in shopElements)
         {
             SFShopItem shopItem = shopItemElement.GetShopItem();
-            Soomla.Store.PurchasableVirtualItem purchasableVirtualItem = shopItem.GetSoomlaPurchableVirtualItem();
+            Soomla.Store.PurchasableVirtualItem purchasableVirtualItem = shopItem.GetSoomlaPurchasableVirtualItem();
 
             SFDebug.Log("[GOOGLE STORE TESTING] OnMarketItemsRefreshedFinished() Updating Product : " + shopItem.ProductId);
 

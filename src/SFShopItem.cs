@@ -56,12 +56,12 @@ public class SFShopItem : MonoBehaviour
 	{
 	}
 	
-	public void SetSoomlaPurchableVirtualItem(PurchasableVirtualItem virtualGood)
+	public void SetSoomlaPurchasableVirtualItem(PurchasableVirtualItem virtualGood)
 	{
 		_soomlaVirtualGood = virtualGood;
 	}
 
-	public PurchasableVirtualItem GetSoomlaPurchableVirtualItem()
+	public PurchasableVirtualItem GetSoomlaPurchasableVirtualItem()
 	{
 		return _soomlaVirtualGood;
 	}

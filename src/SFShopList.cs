@@ -217,7 +217,7 @@ public class SFShopList : MonoBehaviour
         foreach (SFShopItemElement itemElement in items)
         {
             SFShopItem item = itemElement.GetShopItem();            
-            Soomla.Store.PurchasableVirtualItem pvi = item.GetSoomlaPurchableVirtualItem();
+            Soomla.Store.PurchasableVirtualItem pvi = item.GetSoomlaPurchasableVirtualItem();
 
             SFDebug.Log("[GOOGLE STORE TESTING] OnMarketItemsRefreshedFinished() Updating Product : " + item.ProductId);
             if (!pvi.PurchaseType.GetType().IsAssignableFrom(typeof(Soomla.Store.PurchaseWithMarket)))
@@ -238,7 +238,7 @@ public class SFShopList : MonoBehaviour
     /// </summary>
     public bool OnBuyShopItem(SFShopItem shopItem)
     {
-        if (shopItem.ShopItemType != SFShopItem.EShopItemType.CurrencyPack && !shopItem.GetSoomlaPurchableVirtualItem().CanAfford())
+        if (shopItem.ShopItemType != SFShopItem.EShopItemType.CurrencyPack && !shopItem.GetSoomlaPurchasableVirtualItem().CanAfford())
         {
             if (NotEnoughCoinsDialog != null)
             {
@@ -277,7 +277,7 @@ public class SFShopList : MonoBehaviour
     /// </summary>
     public bool OnUpgradeShopItem(SFShopItem shopItem)
     {
-        if (!shopItem.GetSoomlaPurchableVirtualItem().CanAfford())
+        if (!shopItem.GetSoomlaPurchasableVirtualItem().CanAfford())
         {
             if (NotEnoughCoinsDialog != null)
             {

@@ -117,7 +117,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
                 {
                     if (virtualGood.ItemId.Equals(shopItem.Id))
                     {
-                        shopItem.SetSoomlaPurchableVirtualItem(virtualGood);
+                        shopItem.SetSoomlaPurchasableVirtualItem(virtualGood);
                         // Add throws if a goods id equals a currency pack id, or if two children
                         // share an id.
                         _idToShopItems.Add(shopItem.Id, shopItem);
@@ -131,7 +131,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
                     {
                         if (currencyPack.ItemId.Equals(shopItem.Id))
                         {
-                            shopItem.SetSoomlaPurchableVirtualItem(currencyPack);
+                            shopItem.SetSoomlaPurchasableVirtualItem(currencyPack);
                             _idToShopItems.Add(shopItem.Id, shopItem);
                         }
                     }
@@ -211,7 +211,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
             }
 
             // Rebinds the shop item to Soomla's own instance for this product id.
-            storedItem.SetSoomlaPurchableVirtualItem(purchasableItem);
+            storedItem.SetSoomlaPurchasableVirtualItem(purchasableItem);
 
             SFDebug.Log("[GOOGLE STORE TESTING :: FROM GOOGLE] SHOP MANAGER " +
                         "OnMarketItemsRefreshFinished()" + 
@@ -448,7 +448,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
             // A type outside the handled branches adds a null good here.
             _idToShopItems.Add(item.Id, item);
             virtualGoods.Add(virtualGood);
-            item.SetSoomlaPurchableVirtualItem(virtualGood);
+            item.SetSoomlaPurchasableVirtualItem(virtualGood);
         }
 
         _virtualGoods = virtualGoods.ToArray();
@@ -512,7 +512,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
             VirtualCurrencyPack currencyPack = new VirtualCurrencyPack(item.name, item.Description, item.Id, item.Quantity, _virtualCurrencies[0].ItemId, new PurchaseWithMarket(item.ProductId, item.RealCost));
             _idToShopItems.Add(item.Id, item);
             currencyPacks.Add(currencyPack);
-            item.SetSoomlaPurchableVirtualItem(currencyPack);
+            item.SetSoomlaPurchasableVirtualItem(currencyPack);
         }
 
         _currencyPacks = currencyPacks.ToArray();

@@ -120,7 +120,7 @@ public class ShopTests : GameTest
 		Assert.Equal(new[] { "jump_1", "jump_2" }, StoreInfo.GetUpgradesForVirtualGood("jump").Select(u => u.ItemId));
 		VirtualCurrencyPack pack = (VirtualCurrencyPack)StoreInfo.GetItemByItemId("coins_100");
 		Assert.Equal(100, pack.CurrencyAmount);
-		Assert.Equal(10, ((PurchaseWithVirtualItem)_manager.GetShopItem("heart").GetSoomlaPurchableVirtualItem().PurchaseType).Amount);
+		Assert.Equal(10, ((PurchaseWithVirtualItem)_manager.GetShopItem("heart").GetSoomlaPurchasableVirtualItem().PurchaseType).Amount);
 		Assert.Equal(new[] { "powerups", "hats", "currency_packs" }, _manager.GetCategories().Select(c => c.Name));
 	}
 
