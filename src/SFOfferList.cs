@@ -49,7 +49,7 @@ public class SFOfferList : MonoBehaviour {
     }
 
     void Start() {
-        // Stored as DateTime ticks by OnVungleAddViewed; if missing, the default value leaves the
+        // Stored as DateTime ticks by OnVungleAdViewed; if missing, the default value leaves the
         // video allowed at once.
         string lastTimeStr = Soomla.KeyValueStorage.GetValue("LastTimeVideoWatched");
         if (!string.IsNullOrEmpty(lastTimeStr)) {
@@ -183,7 +183,7 @@ public class SFOfferList : MonoBehaviour {
             }
 
             Soomla.Vungle.SoomlaVungle.OnVungleHasAds = OnVungleHasAds;
-            Soomla.Vungle.SoomlaVungle.OnVungleAdViewed = OnVungleAddViewed;
+            Soomla.Vungle.SoomlaVungle.OnVungleAdViewed = OnVungleAdViewed;
         }
 
         
@@ -285,7 +285,7 @@ public class SFOfferList : MonoBehaviour {
 	    }
     }
 
-    private void OnVungleAddViewed(bool completed, double timewatched) {
+    private void OnVungleAdViewed(bool completed, double timewatched) {
         SFStatisticsManager.GetInstance().RecordAction("VideoFinished", Convert.ToString(completed), SFServerParams.GetInstance().VideoReward, (float) timewatched);
         SFDebug.Log("vungle add viewed completed=" + completed + " timewatched=" + timewatched);
 	    // Only a completed view starts the cooldown and removes the offer.
@@ -327,12 +327,12 @@ public class SFOfferList : MonoBehaviour {
 
         foreach (var shopItem in shopItems)
         {
-            SFShopItemElement item = Instantiate(ShopItemPrefab);
-            item.transform.SetParent(_scrollRect.content.transform, false);
-            item.transform.SetSiblingIndex(index++);
-            item.SetShopItem(shopItem);
-            item.SetCoinIconVisibility(true);
-            item.BuyAction = OnBuyShopItem;
+            SFShopItemElement itemElement = Instantiate(ShopItemPrefab);
+            itemElement.transform.SetParent(_scrollRect.content.transform, false);
+            itemElement.transform.SetSiblingIndex(index++);
+            itemElement.SetShopItem(shopItem);
+            itemElement.SetCoinIconVisibility(true);
+            itemElement.BuyAction = OnBuyShopItem;
         }
 
         //add title 
@@ -368,9 +368,9 @@ public class SFOfferList : MonoBehaviour {
             {
                 SFDebug.Log("[GOOGLE STORE TESTING] OnMarketItemsRefreshedFinished() Product : " + shopItem.ProductId + " CAN BE BOUGHT FROM MARKET");
 
-                Soomla.Store.PurchaseWithMarket markeItem = (Soomla.Store.PurchaseWithMarket)(purchasableVirtualItem.PurchaseType);
+                Soomla.Store.PurchaseWithMarket marketPurchase = (Soomla.Store.PurchaseWithMarket)(purchasableVirtualItem.PurchaseType);
 
-                Soomla.Store.MarketItem marketItem = markeItem.MarketItem;
+                Soomla.Store.MarketItem marketItem = marketPurchase.MarketItem;
 
                 shopItemElement.UpdateElement(marketItem.MarketTitle, marketItem.MarketDescription, marketItem.MarketPriceAndCurrency);
             }
@@ -396,6 +396,6 @@ public class SFOfferList : MonoBehaviour {
             SFCyvaFenServer.GetInstance().RemoveRegistrationCompletedHandler(OnRegistrationCompleted);
         }
         Soomla.Vungle.SoomlaVungle.OnVungleHasAds -= OnVungleHasAds;
-        Soomla.Vungle.SoomlaVungle.OnVungleAdViewed -= OnVungleAddViewed;
+        Soomla.Vungle.SoomlaVungle.OnVungleAdViewed -= OnVungleAdViewed;
     }
 }

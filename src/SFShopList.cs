@@ -89,7 +89,7 @@ public class SFShopList : MonoBehaviour
         });
     }
 
-    private void _onLanguageUpdatedHandler()
+    private void OnLanguageUpdated()
     {
         if (_scrollRect == null) {
             return;
@@ -203,7 +203,7 @@ public class SFShopList : MonoBehaviour
             _expandableList.ExpandElement(firstElement);
         }
 
-        SFTranslation.SFTranslator.Instance.AddOnLanguageUpdatedHandler(_onLanguageUpdatedHandler);
+        SFTranslation.SFTranslator.Instance.AddOnLanguageUpdatedHandler(OnLanguageUpdated);
     }
 
 
@@ -217,19 +217,19 @@ public class SFShopList : MonoBehaviour
         foreach (SFShopItemElement itemElement in items)
         {
             SFShopItem item = itemElement.GetShopItem();            
-            Soomla.Store.PurchasableVirtualItem pvi = item.GetSoomlaPurchasableVirtualItem();
+            Soomla.Store.PurchasableVirtualItem purchasableVirtualItem = item.GetSoomlaPurchasableVirtualItem();
 
             SFDebug.Log("[GOOGLE STORE TESTING] OnMarketItemsRefreshedFinished() Updating Product : " + item.ProductId);
-            if (!pvi.PurchaseType.GetType().IsAssignableFrom(typeof(Soomla.Store.PurchaseWithMarket)))
+            if (!purchasableVirtualItem.PurchaseType.GetType().IsAssignableFrom(typeof(Soomla.Store.PurchaseWithMarket)))
             {
                 continue;
             }
 
             SFDebug.Log("[GOOGLE STORE TESTING] OnMarketItemsRefreshedFinished() Product : " + item.ProductId + " CAN BE BOUGHT FROM MARKET");
-            Soomla.Store.PurchaseWithMarket pwm = (Soomla.Store.PurchaseWithMarket)pvi.PurchaseType;
-            Soomla.Store.MarketItem mi = pwm.MarketItem;
+            Soomla.Store.PurchaseWithMarket marketPurchase = (Soomla.Store.PurchaseWithMarket)purchasableVirtualItem.PurchaseType;
+            Soomla.Store.MarketItem marketItem = marketPurchase.MarketItem;
 
-            itemElement.UpdateElement(mi.MarketTitle, mi.MarketDescription, mi.MarketPriceAndCurrency);            
+            itemElement.UpdateElement(marketItem.MarketTitle, marketItem.MarketDescription, marketItem.MarketPriceAndCurrency);            
         }
     }
 

@@ -182,17 +182,17 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
         }
         
         SFDebug.Log("[GOOGLE STORE TESTING] OnMarketItemsRefreshFinished() Number of Items : " + playStoreProducts.Count);
-        foreach (MarketItem mItem in playStoreProducts)
+        foreach (MarketItem marketItem in playStoreProducts)
         {
-            if (mItem == null)
+            if (marketItem == null)
                 continue;
 
-            string productId = mItem.ProductId;
-            string productTitle = mItem.MarketTitle;
-            string productDescription = mItem.MarketDescription;
-            string productPriceCurrency = mItem.MarketPriceAndCurrency;
-            string productCurrencyCode = mItem.MarketCurrencyCode;
-            double productPrice = mItem.Price;
+            string productId = marketItem.ProductId;
+            string productTitle = marketItem.MarketTitle;
+            string productDescription = marketItem.MarketDescription;
+            string productPriceCurrency = marketItem.MarketPriceAndCurrency;
+            string productCurrencyCode = marketItem.MarketCurrencyCode;
+            double productPrice = marketItem.Price;
 
             // Throws if any mapped item has a null ProductId.
             SFShopItem storedItem = _idToShopItems.Values.FirstOrDefault(item => item.ProductId.Equals(productId));
@@ -751,8 +751,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
         if (_virtualCurrencies == null || _virtualCurrencies[0] == null)
             return 0;
         
-        var coins = StoreInventory.GetItemBalance(_virtualCurrencies[0].ItemId);
-        return coins;
+        return StoreInventory.GetItemBalance(_virtualCurrencies[0].ItemId);
         
     }
 
