@@ -364,12 +364,12 @@ public class SFOfferManager : MonoBehaviour
 
 	void SendOfferClickRequest(string offerid, string clickid)
 	{
-		JSONObject obj = new JSONObject();
-		obj.AddField("OfferId", offerid);
-		obj.AddField("ClickId", clickid);
-		SFDebug.Log(obj.ToString());
+		JSONObject clickData = new JSONObject();
+		clickData.AddField("OfferId", offerid);
+		clickData.AddField("ClickId", clickid);
+		SFDebug.Log(clickData.ToString());
 
-		SFCyvaFenServer.GetInstance().SendRequest("startprocess", obj, HandleOfferClickResponse);
+		SFCyvaFenServer.GetInstance().SendRequest("startprocess", clickData, HandleOfferClickResponse);
 	}
 
 
@@ -380,22 +380,21 @@ public class SFOfferManager : MonoBehaviour
 
 	void SendClientPostBackRequest(SFPendingOffer pendingOffer)
 	{
-		JSONObject obj = new JSONObject();
-		obj.AddField("ClickId", pendingOffer.ClickId);
-		obj.AddField("OfferId", pendingOffer.OfferId);
-		SFCyvaFenServer.GetInstance().SendRequest("clientpostback", obj, null);
+		JSONObject postBackData = new JSONObject();
+		postBackData.AddField("ClickId", pendingOffer.ClickId);
+		postBackData.AddField("OfferId", pendingOffer.OfferId);
+		SFCyvaFenServer.GetInstance().SendRequest("clientpostback", postBackData, null);
 
 
 		SFDebug.Log("sending thebait/intall request click_id=" + pendingOffer.ClickId);
-		JSONObject obj2 = new JSONObject();
-		obj2.AddField("click_id", pendingOffer.ClickId);
-		SFCyvaFenServer.GetInstance().SendRequestAlphaMobile("/campaigns/thebait/install", obj2, null);
+		JSONObject installData = new JSONObject();
+		installData.AddField("click_id", pendingOffer.ClickId);
+		SFCyvaFenServer.GetInstance().SendRequestAlphaMobile("/campaigns/thebait/install", installData, null);
 	}
 
 	void SendGetCreditsRequest()
 	{
-		JSONObject obj = new JSONObject();
-		SFCyvaFenServer.GetInstance().SendRequest("getcredits", obj, HandleGetCreditsResponse);
+		SFCyvaFenServer.GetInstance().SendRequest("getcredits", new JSONObject(), HandleGetCreditsResponse);
 	}
 
 	void HandleGetCreditsResponse(bool success, JSONObject obj, byte[] data)
@@ -584,8 +583,7 @@ public class SFOfferManager : MonoBehaviour
 
 					for (int i = 0; i < Offers.Count; )
 					{
-						SFOffer o = Offers[i];
-						if (o.PackageName == offer.PackageName)
+						if (Offers[i].PackageName == offer.PackageName)
 						{
 							Offers.RemoveAt(i);
 						}
