@@ -12,7 +12,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
 {
     const string SkinsPrefab = "Skins";
 
-    bool _initiliazed = false;
+    bool _initialized = false;
     bool _enabled = false;
     SFGooSkin _currentSkin;
     List<SFGooSkin> _skins = new List<SFGooSkin>();
@@ -25,7 +25,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
     void Initialize()
     {
         // Later calls after any outcome, success or failure, are ignored.
-        if (_initiliazed)
+        if (_initialized)
         {
             SFDebug.Log("Already initialized");
             return;
@@ -38,27 +38,27 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
             SFDebug.LogError("Skins prefab : Skins could not be found");
             // Marked initialized but disabled, so every getter returns null or 0 instead of
             // retrying the load.
-            _initiliazed = true;
+            _initialized = true;
             _enabled = false;
             return;
         }
 
-        SFSkins skinsAux = skins.GetComponent<SFSkins>();
+        SFSkins skinsComponent = skins.GetComponent<SFSkins>();
 
-        if (skinsAux == null)
+        if (skinsComponent == null)
         {
             SFDebug.LogError("Skins prefab : Skins contains no goo skins");
-            _initiliazed = true;
+            _initialized = true;
             _enabled = false;
             return;
         }
 
-        SFGooSkin[] gooSkins = skinsAux.Skins;
+        SFGooSkin[] gooSkins = skinsComponent.Skins;
 
         if (gooSkins == null || gooSkins.Length == 0)
         {
             SFDebug.LogError("Skins prefab : Skins contains no gooSkins");
-            _initiliazed = true;
+            _initialized = true;
             _enabled = false;
             return;
         }
@@ -68,7 +68,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
             _skins.Add(gooSkins[i]);
         }
 
-        _initiliazed = true;
+        _initialized = true;
         _enabled = true;
 
         // Needs _skins filled, so it must come after the copy loop.
@@ -84,16 +84,16 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
         if (PlayerPrefs.GetInt("SkinAchievement", 0) != 0)
             return; // achievement already granted
 
-        bool iun = true;
+        bool allUnlocked = true;
         foreach (var skin in _skins)
         {
             if (skin.IsLocked())
             {
-                iun = false;
+                allUnlocked = false;
             }
         }
 
-        if (SFPlatformAchievementsManager.GetInstance() != null && iun)
+        if (SFPlatformAchievementsManager.GetInstance() != null && allUnlocked)
         {
             // SkinsPrefab doubles as the achievement id, so renaming the resource also renames the
             // achievement.
@@ -156,7 +156,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
 
     public void SetCurrentSkin(SFGooSkin skin)
     {
-        if (!_initiliazed)
+        if (!_initialized)
         {
             return;
         }
@@ -185,7 +185,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
 
     public SFGooSkin GetCurrentSkin()
     {
-        if (!_initiliazed)
+        if (!_initialized)
         {
             return null;
         }
@@ -203,7 +203,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
     /// </summary>
     public SFGooSkin GetSkin(int index, bool IgnoreLock)
     {
-        if (!_initiliazed)
+        if (!_initialized)
         {
             return null;
         }
@@ -245,12 +245,12 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
         // unlocked.
         gooSkin.SetLockedState(false);
         
-        bool iun = true;
+        bool allUnlocked = true;
         foreach (var skin in _skins)
         {
             if (skin.IsLocked())
             {
-                iun = false;
+                allUnlocked = false;
             }
         }     
 
@@ -263,7 +263,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
 
         // Fires on every unlock while all skins are unlocked; no PlayerPrefs flag is set here,
         // unlike CheckAchievement.
-        if (SFPlatformAchievementsManager.GetInstance() != null && iun)
+        if (SFPlatformAchievementsManager.GetInstance() != null && allUnlocked)
         {
             SFPlatformAchievementsManager.GetInstance().IncrementAchievement(SkinsPrefab);
         }
@@ -275,7 +275,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
 
     public int GetNumberOfSkins()
     {
-        if (!_initiliazed)
+        if (!_initialized)
         {
             return 0;
         }
