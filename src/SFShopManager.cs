@@ -311,7 +311,7 @@ public class SFShopManager : MonoBehaviour, IStoreAssets
         StoreInventory.UpgradeGood(itemid);
     }
 
-    private void OnItemPurchased(PurchasableVirtualItem item, string id)
+    private void OnItemPurchased(PurchasableVirtualItem item, string payload)
     {
         SFShopItem shopItem = GetShopItem(item.ItemId);
         
