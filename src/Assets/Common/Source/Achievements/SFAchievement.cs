@@ -113,7 +113,7 @@ namespace Assets.Common.Source.Achievements {
         }
 
         public string GetStorable() {
-            return (_resetOnReload && !IsCompleted() ? (float) 0 : _trigger.GetScore()) + ":" + _active + ":" + _completedTimes;
+            return (_resetOnReload && !IsCompleted() ? 0 : _trigger.GetScore()) + ":" + _active + ":" + _completedTimes;
         }
 
         public Sprite GetImage() {

@@ -18,11 +18,11 @@ namespace Assets.Common.Source.Achievements {
             _parentAchievement = parentAchievement;
         }
 
-        public bool IncreaseScore(float increament) {
+        public bool IncreaseScore(float increment) {
             if (IsCompleted()) {
                 return false;
             }
-            _currentScore += increament;
+            _currentScore += increment;
             if (IsCompleted()) {
                 _parentAchievement.NotifyTriggerCompleted();
             }

@@ -9,7 +9,7 @@ namespace Assets.Common.Source.Achievements {
         }
 
         public void NotifyVirtualItemEquiped(string[] virtualItemIds) {
-            Notify(SFAchievementTriggerType.VirtualItemEquipTrigger, t => ((SFVirtualItemEquipAchievementTrigger) t).NotifyVirtualItemEquiped(virtualItemIds));
+            Notify(SFAchievementTriggerType.VirtualItemEquipTrigger, t => ((SFVirtualItemEquipAchievementTrigger) t).NotifyVirtualItemEquipped(virtualItemIds));
         }
 
         public void NotifyRecordUpdated(float startTime, float currentTime, int fishBites) {

@@ -10,7 +10,7 @@ namespace Assets.Common.Source.Achievements {
             _virtualItemIds = (virtualItemIds == null || !virtualItemIds.Any()) ? null : virtualItemIds;
         }
 
-        public bool NotifyVirtualItemEquiped(string[] virtualItemIds) {
+        public bool NotifyVirtualItemEquipped(string[] virtualItemIds) {
             if(_virtualItemIds == null) {
                 IncreaseScore(1);
                 return true;
