@@ -39,14 +39,13 @@ namespace Assets.Common.Source.Notifications {
         /// A missing part or a value over 255 throws; FromStorable catches that.
         /// </summary>
         private static Color32 StringToColor(string color) {
-            var temp = color.Split('-');
-            var result = new Color32 {
-                a = byte.Parse(temp[0]),
-                b = byte.Parse(temp[1]),
-                g = byte.Parse(temp[2]),
-                r = byte.Parse(temp[3])
+            var parts = color.Split('-');
+            return new Color32 {
+                a = byte.Parse(parts[0]),
+                b = byte.Parse(parts[1]),
+                g = byte.Parse(parts[2]),
+                r = byte.Parse(parts[3])
             };
-            return result;
         }
 
         /// <summary>
@@ -61,20 +60,20 @@ namespace Assets.Common.Source.Notifications {
         /// Returns null when the field count is wrong or any field fails to parse.
         /// </summary>
         public static SFNotification FromStorable(string storable) {
-            var temp = storable.Split(':');
-            if (temp.Length != 9) {
+            var fields = storable.Split(':');
+            if (fields.Length != 9) {
                 return null;
             }
             try {
-                var id = int.Parse(temp[0]);
-                var delay = long.Parse(temp[1]);
-                var title = temp[2];
-                var message = temp[3];
-                var bgColor = StringToColor(temp[4]);
-                var sound = bool.Parse(temp[5]);
-                var vibrate = bool.Parse(temp[6]);
-                var lights = bool.Parse(temp[7]);
-                var bigIcon = temp[8];
+                var id = int.Parse(fields[0]);
+                var delay = long.Parse(fields[1]);
+                var title = fields[2];
+                var message = fields[3];
+                var bgColor = StringToColor(fields[4]);
+                var sound = bool.Parse(fields[5]);
+                var vibrate = bool.Parse(fields[6]);
+                var lights = bool.Parse(fields[7]);
+                var bigIcon = fields[8];
                 return new SFNotification(id, delay, title, message, bgColor, sound, vibrate, lights, bigIcon);
             } catch (Exception) {
                 return null;

@@ -16,9 +16,9 @@ namespace Assets.Common.Source.Notifications {
         private string _pushToken;
         private Dictionary<string, object> _tags;
 
-        public void Init(string oneSignalAppId, string googleAppId) {
+        public void Init(string oneSignalAppId, string googleProjectNumber) {
             _oneSignalAppId = oneSignalAppId;
-            _googleProjectNumber = googleAppId;
+            _googleProjectNumber = googleProjectNumber;
             // HandleNotification receives every incoming notification from OneSignal.
             OneSignal.Init(_oneSignalAppId, _googleProjectNumber, HandleNotification);
             OneSignal.EnableInAppAlertNotification(true);
