@@ -74,16 +74,16 @@ public class SFApplicationUpdater : MonoBehaviour
         {
             return 0;
         }
-        int indexOf = version.IndexOf(".");
-        if (indexOf == -1)
+        int separatorIndex = version.IndexOf(".");
+        if (separatorIndex == -1)
         {
-            indexOf = version.IndexOf(",");
+            separatorIndex = version.IndexOf(",");
         }
-        if (indexOf == -1)
+        if (separatorIndex == -1)
         {
             return Convert.ToInt32(version);
         }
-        return Convert.ToInt32(version.Substring(indexOf + 1).Split('.', ',')[0]);
+        return Convert.ToInt32(version.Substring(separatorIndex + 1).Split('.', ',')[0]);
     }
 
     public void OnUserResponse(bool ok)

@@ -110,7 +110,7 @@ public class SFCyvaFenServer : MonoBehaviour {
 			bestTime = System.Convert.ToSingle(bestTimeStr);
 		jsonObjectToPost.AddField ("BestScore", bestTime);
 		
-		SendRequest ("registeruser", jsonObjectToPost, new UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> (HandleRegistrationResponse));
+		SendRequest ("registeruser", jsonObjectToPost, HandleRegistrationResponse);
 
 		_awaitingRegistrationResponse = true;
 	}
@@ -122,7 +122,7 @@ public class SFCyvaFenServer : MonoBehaviour {
 	}
 
 	bool _awaitingRegistrationResponse = false;
-	void HandleRegistrationResponse(bool success, JSONObject obj, byte[] data)
+	void HandleRegistrationResponse(bool success, JSONObject response, byte[] data)
 	{
 		_awaitingRegistrationResponse = false;
 		if (success == false) {
@@ -132,21 +132,21 @@ public class SFCyvaFenServer : MonoBehaviour {
 		}
 
 		bool resSuccess = false;
-		obj.GetField (ref resSuccess, "success");
+		response.GetField (ref resSuccess, "success");
 		if (resSuccess == false) {
 			string message = string.Empty;
-			obj.GetField(ref message, "message");
+			response.GetField(ref message, "message");
 			SFDebug.LogError ("offerworld server registration failed success=false message=" + message);
 			FailedToConnect();
 			return;
 		}
-		obj.GetField(ref AlphaMobileToken, "AlphaMobileToken");
+		response.GetField(ref AlphaMobileToken, "AlphaMobileToken");
 		SFDebug.Log ("AlphaMobileToken received=" + !string.IsNullOrEmpty(AlphaMobileToken));
 
 		string key = string.Empty;
-		obj.GetField (ref key, "key");
+		response.GetField (ref key, "key");
 
-		JSONObject options = obj.GetField ("Options");
+		JSONObject options = response.GetField ("Options");
 		if (options != null) {
 			for(int i = 0; i < options.Count; i++){
 				string optionName = string.Empty;
@@ -163,12 +163,12 @@ public class SFCyvaFenServer : MonoBehaviour {
 				KeyValueStorage.SetValue("Param" + optionName, optionValue);
 			}
 		}
-		obj.GetField (ref Role, "Role");
+		response.GetField (ref Role, "Role");
 
-		byte[] keyBBytes = System.Convert.FromBase64String (key);
-		string keyB = SFPasswordHash.CreateHash (keyBBytes, GameKey);
+		byte[] keyBytes = System.Convert.FromBase64String (key);
+		string authToken = SFPasswordHash.CreateHash (keyBytes, GameKey);
 
-		_headers ["AuthToken"] = keyB;
+		_headers ["AuthToken"] = authToken;
 		_headers ["AppId"] = GameId;
 
 		_registrationCompleted = true;
@@ -179,11 +179,10 @@ public class SFCyvaFenServer : MonoBehaviour {
 	}
 	
 	
-	public void SendRequest(string name, JSONObject data, UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> responseHandler1)
+	public void SendRequest(string name, JSONObject data, UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> responseHandler)
 	{
 		SFDebug.Log ("Cyvafen Server Sending Request : " + name + " data : " + data );
 		
-		UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> responseHandler = responseHandler1;
 		if (!name.Equals("crashreport") && !name.Equals("registeruser") && !_registrationCompleted) {
 			UnityEngine.Events.UnityAction<bool> onRegistration = null;
 			onRegistration = (bool res) => {
