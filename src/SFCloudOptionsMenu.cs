@@ -86,9 +86,9 @@ public class SFCloudOptionsMenu : MonoBehaviour
         }, true);
     }
 
-    public void OnCloudToggled(bool val)
+    public void OnCloudToggled(bool isOn)
     {
-        PlayerPrefs.SetInt("CloudEnabled", val ? 1 : 0);
+        PlayerPrefs.SetInt("CloudEnabled", isOn ? 1 : 0);
     }
 
     public void OnCloudSaveButtonClicked()
@@ -104,9 +104,9 @@ public class SFCloudOptionsMenu : MonoBehaviour
         }, true);
 
         // The callback's bool reports success; either way the result popup is shown.
-        SFGooSaveGame.PerformCloudSave2(new UnityAction<bool>(res => 
+        SFGooSaveGame.PerformCloudSave2(success => 
             {
-                if (res)
+                if (success)
                 {
                     CloudMessageText.text = LEManager.GetLocString(LEKeys.txt_cloud_save_success);
                 }
@@ -117,7 +117,7 @@ public class SFCloudOptionsMenu : MonoBehaviour
                 }
                 
                 CloudMessageText.transform.parent.parent.parent.gameObject.SetActive(true);                
-            }));
+            });
     }
 
     public void OnCloudLoadButtonClicked()
@@ -132,9 +132,9 @@ public class SFCloudOptionsMenu : MonoBehaviour
             LoadConfirmationDialog.SetActive(false);
         }, true);
 
-        SFGooSaveGame.PerformCloudLoad2(new UnityAction<bool>(res =>
+        SFGooSaveGame.PerformCloudLoad2(success =>
             {
-                if (res)
+                if (success)
                 {
                     // On success the menu simply closes; only failure shows a message.
                     gameObject.SetActive(false);
@@ -144,7 +144,7 @@ public class SFCloudOptionsMenu : MonoBehaviour
                     CloudMessageText.text = LEManager.GetLocString(LEKeys.txt_cloud_load_failed);
                     CloudMessageText.transform.parent.parent.parent.gameObject.SetActive(true);
                 }
-            }));
+            });
 
     }
 }

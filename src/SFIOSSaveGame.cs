@@ -16,7 +16,7 @@ public class SFIOSSaveGame
     public static SFPlatformAchievementsManager.SFConflictResolutionDelegate _conflictResolutionCallback;		 
 
     [DllImport("__Internal")] 
-    static extern void IOSSaveGame([MarshalAs(UnmanagedType.LPStr)] String        s,
+    static extern void IOSSaveGame([MarshalAs(UnmanagedType.LPStr)] String        name,
                                    [MarshalAs(UnmanagedType.LPArray)] byte[]       data, 
                                    int                                             dataLength,
                                    SFOnGameSavedDelegate                           saveDelegate);
@@ -24,7 +24,7 @@ public class SFIOSSaveGame
     delegate    void    SFOnGameSavedDelegate(bool result);
     
     [DllImport("__Internal")] 
-    static extern void IOSLoadGame([MarshalAs(UnmanagedType.LPStr)] String        s,
+    static extern void IOSLoadGame([MarshalAs(UnmanagedType.LPStr)] String        name,
                                    SFOnGameLoadedDelegate                          callback,
                                    SFOnConflictDelegate                            conflictDelegate);
 

@@ -25,7 +25,6 @@ public class SFLeaderBoardFriendReward : MonoBehaviour {
 
 	public void SetOwned(bool owned)
 	{
-		Animator animator = GetComponent<Animator> ();
-		animator.SetBool ("IsOwned", owned);
+		GetComponent<Animator> ().SetBool ("IsOwned", owned);
 	}
 }

@@ -245,15 +245,15 @@ public class SFPlatformAchievementsManager : MonoBehaviour {
             {
                 // An empty metadata update, so only the data changes.
                 client.CommitUpdate(savedGameMetaData, new SavedGameMetadataUpdate.Builder().Build(), data,
-                delegate(SavedGameRequestStatus status2, ISavedGameMetadata metadata)
+                delegate(SavedGameRequestStatus commitStatus, ISavedGameMetadata metadata)
                 {
                     if (onSavedAction != null)
                     {
-                        onSavedAction(status2 == SavedGameRequestStatus.Success);
+                        onSavedAction(commitStatus == SavedGameRequestStatus.Success);
                     }
-                    if (status2 != SavedGameRequestStatus.Success)
+                    if (commitStatus != SavedGameRequestStatus.Success)
                     {
-                        SFDebug.LogError("save game commit update failed error=" + status2);
+                        SFDebug.LogError("save game commit update failed error=" + commitStatus);
                     }
 
                 });
@@ -300,15 +300,15 @@ public class SFPlatformAchievementsManager : MonoBehaviour {
                 SFDebug.LogError("loaded action failed status=" + status);
                 return;
             }
-            client.ReadBinaryData(savedGameMetaData, delegate(SavedGameRequestStatus status2, byte[] data)
+            client.ReadBinaryData(savedGameMetaData, delegate(SavedGameRequestStatus readStatus, byte[] data)
             {
-                if (status2 != SavedGameRequestStatus.Success)
+                if (readStatus != SavedGameRequestStatus.Success)
                 {
-                    SFDebug.LogError("error reading binary data status2=" + status2);
+                    SFDebug.LogError("error reading binary data status2=" + readStatus);
                 }
                 if (onLoadedAction != null)
                 {
-                    onLoadedAction(status2 == SavedGameRequestStatus.Success, data);
+                    onLoadedAction(readStatus == SavedGameRequestStatus.Success, data);
                 }
             });
         });
@@ -357,7 +357,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour {
             return;
         }
 
-        if (_gameId.m_GameID != (ulong)stats.m_nGameID)
+        if (_gameId.m_GameID != stats.m_nGameID)
         {
             return;
         }
