@@ -28,7 +28,7 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 	private string[] _specialLevelNames;
 	private SFLevelMusicThemes _levelMusicThemes;
 	private Dictionary<string, SFLevelMusic> _levelMusic;
-	private bool _initiliazed;
+	private bool _initialized;
 	private SFMusicTheme _currentPlayingMusicTheme;
 	private bool _lowVolume = false;
 
@@ -64,11 +64,11 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 	/// </summary>
 	public void Initialize(string[] specialLevelNames, SFLevelMusicThemes levelMusicThemes, SFLevelMusic[] levelMusic, AudioMixerSnapshot normalAudioSnapShot, AudioMixerSnapshot underWaterAudioSnapShot, float fadeOutToLoader, float fadeOutToLevelComplete)
 	{
-		if (_initiliazed)
+		if (_initialized)
 		{
 			return;
 		}
-		_initiliazed = true;
+		_initialized = true;
 
 		_specialLevelNames = specialLevelNames;
 		_levelMusicThemes = levelMusicThemes;
@@ -119,16 +119,16 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 	{
 		if (_levelMusicThemes != null)
 		{
-			SFMusicTheme currentLevelTheme = _levelMusicThemes.EndLevelTheme;
+			SFMusicTheme endLevelTheme = _levelMusicThemes.EndLevelTheme;
 			if (bossLevel)
 			{
 				// Boss levels play the end theme through PlayClip, which ignores the per-level
 				// fade settings and the special-level check.
-				PlayClip(currentLevelTheme.Clip, true);
+				PlayClip(endLevelTheme.Clip, true);
 			}
 			else
 			{
-				StartPlaying(-1, currentLevelTheme);
+				StartPlaying(-1, endLevelTheme);
 			}
 		}
 	}
@@ -249,10 +249,10 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 			Scene activeScene = SceneManager.GetActiveScene();
 			// Special levels are not real game levels, so death does not lower the music there; it
 			// is restarted on respawn instead.
-			string lp = _specialLevelNames.FirstOrDefault(x => x.Equals(activeScene.name));
-			if (lp != null)
+			string specialLevelName = _specialLevelNames.FirstOrDefault(x => x.Equals(activeScene.name));
+			if (specialLevelName != null)
 			{
-				SFDebug.Log(lp + " is not an actual game level. At this case we will restart the music theme from the begining.");
+				SFDebug.Log(specialLevelName + " is not an actual game level. At this case we will restart the music theme from the begining.");
 				return;
 			}
 		}
@@ -278,10 +278,10 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 		if (_specialLevelNames != null)
 		{
 			Scene activeScene = SceneManager.GetActiveScene();
-			string lp = _specialLevelNames.FirstOrDefault(x => x.Equals(activeScene.name));
-			if (lp != null)
+			string specialLevelName = _specialLevelNames.FirstOrDefault(x => x.Equals(activeScene.name));
+			if (specialLevelName != null)
 			{
-				SFDebug.Log(lp + " is not an actual game level. Restarting the music theme.");
+				SFDebug.Log(specialLevelName + " is not an actual game level. Restarting the music theme.");
 				// StartPlaying starts no theme on a special level, so the one heard is played over.
 				AudioSource playing = _audioSourceMain.isPlaying ? _audioSourceMain : _audioSourceSecondary;
 				if (playing.isPlaying)
@@ -310,10 +310,10 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 		if (_specialLevelNames != null)
 		{
 			// Special levels never start a theme through this path.
-			string lp = _specialLevelNames.FirstOrDefault(x => x.Equals(Application.loadedLevelName));
-			if (lp != null)
+			string specialLevelName = _specialLevelNames.FirstOrDefault(x => x.Equals(Application.loadedLevelName));
+			if (specialLevelName != null)
 			{
-				SFDebug.LogWarning(lp + " is not an actual game level.Check if we should add an entry in AudioManagerInitializer prefab.");
+				SFDebug.LogWarning(specialLevelName + " is not an actual game level.Check if we should add an entry in AudioManagerInitializer prefab.");
 				return;
 			}
 		}
@@ -341,8 +341,8 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
 				}
 				else
 				{
-					string lp = _specialLevelNames.FirstOrDefault(x => x.Equals(Application.loadedLevelName));
-					if (SFGooGlobals.GooPlayMode == SFGooPlayMode.TimeTrial && lp == null)
+					string specialLevelName = _specialLevelNames.FirstOrDefault(x => x.Equals(Application.loadedLevelName));
+					if (SFGooGlobals.GooPlayMode == SFGooPlayMode.TimeTrial && specialLevelName == null)
 					{
 						musicTheme = _levelMusicThemes.TimeTrialTheme;
 					}
