@@ -20,13 +20,13 @@ public class SFPongSimulator
         ballLine.P1 = BallPos;
         ballLine.P2 = newBallPos;
 
-        bool bbb = true;
+        bool collided = true;
 
         float ct = 0.0f;
         float nearestDistance = 0.0f;
         SFPongLine nearestLine = null;
 
-        bbb = false;
+        collided = false;
 
         foreach (var line in Lines)
         {
@@ -49,7 +49,7 @@ public class SFPongSimulator
         {
             var ballLineLength = (ballLine.P2 - ballLine.P1).Length();
 
-            bbb = true;
+            collided = true;
             SFPongVec Dir = nearestLine.P2 - nearestLine.P1;
             Dir.Normalize();
             SFPongVec N = nearestLine.GetNormal();

@@ -31,13 +31,13 @@ public class SFPongTest : MonoBehaviour
 
         foreach (var line in _simulator.Lines)
         {
-            GameObject linegobj = new GameObject();
-            LineRenderer lineRenderer = linegobj.AddComponent<LineRenderer>();
+            GameObject lineObject = new GameObject();
+            LineRenderer lineRenderer = lineObject.AddComponent<LineRenderer>();
             lineRenderer.SetVertexCount(2);
             lineRenderer.useWorldSpace = true;
             lineRenderer.SetPosition(0, new Vector3(line.P1.X, line.P1.Y, 0.0f));
             lineRenderer.SetPosition(1, new Vector3(line.P2.X, line.P2.Y, 0.0f));
-            linegobj.transform.SetParent(transform);
+            lineObject.transform.SetParent(transform);
         }
 
         // Runs after the renderers are set, so the drawn lines keep the original coordinates while
