@@ -89,7 +89,7 @@ public class SFPostSettings : MonoBehaviour
         var depthMinStart = post_scr.min_depth;
         var depthMaxStart = post_scr.max_depth;
         var blurAmountStart = post_scr.blur_amount;
-        var noiseAmoundStart = post_scr.noise_amount;
+        var noiseAmountStart = post_scr.noise_amount;
 
         // Only depth, blur and noise are interpolated over TransitionTime seconds, val going from
         // 0 to 1.
@@ -99,7 +99,7 @@ public class SFPostSettings : MonoBehaviour
                                 post_scr.min_depth = Mathf.Lerp(depthMinStart, min_depth, val);
                                 post_scr.max_depth = Mathf.Lerp(depthMaxStart, max_depth, val);
                                 post_scr.blur_amount = Mathf.Lerp(blurAmountStart, blur_amount, val);
-                                post_scr.noise_amount = Mathf.Lerp(noiseAmoundStart, noise_amount, val);
+                                post_scr.noise_amount = Mathf.Lerp(noiseAmountStart, noise_amount, val);
                             });
     }
 

@@ -35,8 +35,7 @@ public class SFVideoOptionsMenu : MonoBehaviour
 
         for (int i = 0; i < resolutions.Length; i++)
         {
-            var r = resolutions[i];
-            ScreenResolutionDropDown.options.Add(new Dropdown.OptionData(r.ToString()));
+            ScreenResolutionDropDown.options.Add(new Dropdown.OptionData(resolutions[i].ToString()));
         }
 
         // Setting -1 first forces a change so the dropdown refreshes its caption even when the
