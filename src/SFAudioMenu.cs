@@ -28,7 +28,7 @@ public class SFAudioMenu : MonoBehaviour
         SoundSlider.onValueChanged.AddListener(OnSoundSliderEventChange);
 
         //add to SFTheButton a possibly customised onClickEvent to now have a single place to modify
-        BackButton.OnClickAction = new UnityAction(OnBackButtonClickAction);
+        BackButton.OnClickAction = OnBackButtonClickAction;
     }
 
     public void OnBackButtonClickAction()
