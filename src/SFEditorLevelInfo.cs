@@ -26,7 +26,7 @@ public class SFEditorLevelInfo
     
     public byte[] ThumbnailData = new byte[0];
 
-    public bool Unitialized = false;
+    public bool Uninitialized = false;
 
     public void Serialize(BinaryWriter writer, int overrideVersion = -1)
     {

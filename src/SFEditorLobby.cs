@@ -48,7 +48,7 @@ public class SFEditorLobby : MonoBehaviour
 
     public void OnNewLevelButtonClicked()
     {
-        OpenEditor(new SFEditorLevelInfo { Id = Guid.NewGuid().ToString("N"), Unitialized = true });
+        OpenEditor(new SFEditorLevelInfo { Id = Guid.NewGuid().ToString("N"), Uninitialized = true });
         GooEditor.OnNew();
         GooEditor.OnEditPropertiesButtonClicked();
     }

@@ -1138,7 +1138,7 @@ public class SFGooEditor : MonoBehaviour {
 
     public void OnSave(UnityAction OnFinishedAction = null)
     {
-        if (EditorLevelInfo.Unitialized)
+        if (EditorLevelInfo.Uninitialized)
         {
 
             this.EditorLobby.PropertiesDialog.gameObject.SetActive(true);

@@ -49,7 +49,7 @@ public class SFLevelPropertiesDialog : MonoBehaviour {
 
   public void OnOkButtonClicked() {
     gameObject.SetActive(false);
-    LevelInfo.Unitialized = false;
+    LevelInfo.Uninitialized = false;
     if (OnFinished != null) {
       OnFinished(true);
     }
