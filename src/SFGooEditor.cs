@@ -344,10 +344,10 @@ public class SFGooEditor : MonoBehaviour {
 
                     foreach (GameObject gameObject in _sceneObjects)
                     {
-                        SFEditorObject soft = gameObject.GetComponentInChildren<SFEditorObject>();
-                        if (soft == null) continue;
+                        SFEditorObject editorObject = gameObject.GetComponentInChildren<SFEditorObject>();
+                        if (editorObject == null) continue;
                         if (gameObject.transform.position.z <= maxDepth) continue;
-                        if (soft.IsFrozen()) continue;
+                        if (editorObject.IsFrozen()) continue;
                         if (CheckObjectPoint(gameObject, newPos, WorldCamera))
                         {
                             if (gameObject.transform.position.z < selectedDepth)
@@ -520,7 +520,7 @@ public class SFGooEditor : MonoBehaviour {
             mover.SnapInitialWorldMatrix();
         }
         SaveScene("play.goo");
-        GameObject gooGame = (GameObject)Instantiate(GooGamePrefab);
+        GameObject gooGame = Instantiate(GooGamePrefab);
         Time.timeScale = 1;
         SFScreenFader.GetInstance().FadeIn(.8f);
         EditorMusic.Play(EditorLevelInfo.Music);
@@ -932,14 +932,14 @@ public class SFGooEditor : MonoBehaviour {
         }
 
         SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
-        messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_confirm_save) + " " + EditorLevelInfo.Name + "?", null, false, delegate(int yes)
+        messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_confirm_save) + " " + EditorLevelInfo.Name + "?", null, false, delegate(int answer)
                                                                                                         {
-                                                                                                            if (yes == 2)
+                                                                                                            if (answer == 2)
                                                                                                             {
                                                                                                                 // cancel
                                                                                                                 return;
                                                                                                             }
-                                                                                                            if (yes == 0)
+                                                                                                            if (answer == 0)
                                                                                                             {
                                                                                                                 // save and exit
                                                                                                                 OnSave(delegate()
@@ -1177,7 +1177,7 @@ public class SFGooEditor : MonoBehaviour {
         SFFogSettings.ClearDynamicMaterials();
 
         Vector3 p = WorldCamera.transform.position;
-        SFGooStart newStart = (SFGooStart)Instantiate(this.PrefabSpace.GooStart,
+        SFGooStart newStart = Instantiate(this.PrefabSpace.GooStart,
                                                           new Vector3(p.x, p.y, 0), Quaternion.identity);
         newStart.gameObject.name = (this.PrefabSpace.GooStart).name;
         _sceneObjects.Add(newStart.gameObject);
@@ -1299,9 +1299,9 @@ public class SFGooEditor : MonoBehaviour {
 
                 bool[] styles = spline.Points[point.Segment].Styles;
                 writer.Write(styles.Length);
-                foreach (bool t in styles)
+                foreach (bool style in styles)
                 {
-                    writer.Write(t);
+                    writer.Write(style);
                 }
             }
         }
@@ -1363,9 +1363,9 @@ public class SFGooEditor : MonoBehaviour {
 
             }
             SFMover mover = eo.GetComponent<SFMover>();
-            int hasMover = mover == null ? 0 : mover.Points.Length;
-            writer.Write(hasMover);
-            if (hasMover > 0)
+            int numMovePoints = mover == null ? 0 : mover.Points.Length;
+            writer.Write(numMovePoints);
+            if (numMovePoints > 0)
             {
                 foreach (SFMoverPoint point in mover.Points)
                 {
@@ -1512,7 +1512,7 @@ public class SFGooEditor : MonoBehaviour {
         {
             if (prefab != null)
             {
-                gameObj = (GameObject)Instantiate(prefab);
+                gameObj = Instantiate(prefab);
             }
             else
             {
@@ -1540,7 +1540,7 @@ public class SFGooEditor : MonoBehaviour {
             spline.FillUScale = reader.ReadSingle();
             spline.FillVScale = reader.ReadSingle();
             spline.FillMaterial = MaterialSelector.Materials[reader.ReadInt32()];
-            List<SFSplineRenderPoint> sfSplineRenderPoints = new List<SFSplineRenderPoint>();
+            List<SFSplineRenderPoint> renderPoints = new List<SFSplineRenderPoint>();
 
             int numPoints = reader.ReadInt32();
             spline.Points = new SFSplinePoint[numPoints];
@@ -1548,11 +1548,11 @@ public class SFGooEditor : MonoBehaviour {
             {
                 SFSplinePoint point = new SFSplinePoint(Vector3.zero, Vector3.zero, Vector3.zero, false);
                 spline.Points[j] = point;
-                SFSplineRenderPoint sfSplineRenderPoint = new SFSplineRenderPoint();
-                sfSplineRenderPoint.Segment = j;
-                sfSplineRenderPoint.Pos = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                sfSplineRenderPoint.Normal = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                sfSplineRenderPoints.Add(sfSplineRenderPoint);
+                SFSplineRenderPoint renderPoint = new SFSplineRenderPoint();
+                renderPoint.Segment = j;
+                renderPoint.Pos = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                renderPoint.Normal = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                renderPoints.Add(renderPoint);
                 int stylesLength = reader.ReadInt32();
                 point.Styles = new bool[stylesLength];
                 for (int k = 0; k < stylesLength; k++)
@@ -1562,7 +1562,7 @@ public class SFGooEditor : MonoBehaviour {
             }
             if (reuseIndex == -1)
             {
-                spline.BuildMesh(sfSplineRenderPoints);
+                spline.BuildMesh(renderPoints);
             }
         }
         SFEditorObject eobj = gameObj.GetComponentInChildren<SFEditorObject>();
@@ -1576,10 +1576,10 @@ public class SFGooEditor : MonoBehaviour {
             int numComponents = reader.ReadInt32();
             for (int i = 0; i < numComponents; i++)
             {
-                string setting = reader.ReadString();
+                string componentName = reader.ReadString();
                 if (reuseIndex == -1)
                 {
-                    eobj.AddComponent(setting);
+                    eobj.AddComponent(componentName);
                 }
             }
         }
