@@ -104,7 +104,7 @@ public class SFAnimatorTool : MonoBehaviour {
             Destroy(_waitTimeControl);
         }
         
-        SFEditorVariable var = new SFEditorVariable()
+        SFEditorVariable waitTimeVariable = new SFEditorVariable()
         {
             Name = "WaitTime",
             Type = SFEditorVariableType.Float,
@@ -119,7 +119,7 @@ public class SFAnimatorTool : MonoBehaviour {
             }
         };
 
-       _waitTimeControl = SelectionGizmo.CreateEditorVariable(var, WaitTimeParent);
+       _waitTimeControl = SelectionGizmo.CreateEditorVariable(waitTimeVariable, WaitTimeParent);
         
     }
 

@@ -37,7 +37,7 @@ public class SFColorDialog : MonoBehaviour
             {
                 // Hue runs along y only, at full saturation and 0.5 lightness, so row 64 of 128
                 // gets hue 0.5.
-                hue.SetPixel(x,y, SFHSLConverter.HSL2RGB((double)y / (double)hue.height, 1, 0.5));
+                hue.SetPixel(x,y, SFHSLConverter.HSL2RGB((double)y / hue.height, 1, 0.5));
             }
         }
 
@@ -136,7 +136,7 @@ public class SFColorDialog : MonoBehaviour
         {
             for (int x = 0; x < tex.width; x++)
             {
-                tex.SetPixel(x, y, SFHSLConverter.HSL2RGB((double)Hue, (double)x / (double)tex.width, (double)y / (double)tex.height));
+                tex.SetPixel(x, y, SFHSLConverter.HSL2RGB(Hue, (double)x / tex.width, (double)y / tex.height));
             }
         }
         tex.Apply();

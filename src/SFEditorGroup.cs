@@ -18,7 +18,6 @@ public class SFEditorGroup : MonoBehaviour
     public void AddMember(Transform t)
     {
         Members.Add(t);
-        Vector3 tempScale = t.localScale;
         t.SetParent(transform);
     }
 
@@ -27,7 +26,6 @@ public class SFEditorGroup : MonoBehaviour
         // Only unparents transforms that were members.
         if (Members.Remove(t))
         {
-            Vector3 tempScale = t.localScale;
             t.SetParent(null);
         }
     }

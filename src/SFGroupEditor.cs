@@ -73,14 +73,14 @@ public class SFGroupEditor : MonoBehaviour {
     _toggles = new Toggle[_group.Members.Count];
     for (int i = 0; i < _group.Members.Count; i++) {
       var mem = _group.Members.ElementAt(i);
-      var newButton = Instantiate(MemberToggleTemplate);
-      newButton.transform.FindChild("Text").GetComponent<Text>().text = mem.name;
-      newButton.transform.SetParent(MemberToggleTemplate.transform.parent, false);
-      newButton.gameObject.SetActive(true);
+      var newToggle = Instantiate(MemberToggleTemplate);
+      newToggle.transform.FindChild("Text").GetComponent<Text>().text = mem.name;
+      newToggle.transform.SetParent(MemberToggleTemplate.transform.parent, false);
+      newToggle.gameObject.SetActive(true);
       // A per-iteration copy is captured so each listener keeps its own member.
       var capturedMem = mem;
-      newButton.onValueChanged.AddListener((bool val) => OnMemberToggle(capturedMem, val));
-      _toggles[i] = newButton;
+      newToggle.onValueChanged.AddListener((bool val) => OnMemberToggle(capturedMem, val));
+      _toggles[i] = newToggle;
     }
   }
 

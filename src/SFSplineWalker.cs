@@ -101,10 +101,10 @@ public class SFSplineWalker : MonoBehaviour {
     /// </summary>
     public void SetDestinationIndex( int destinationIndex, float delay )
     {
-        var kvp = SFTimerManager.GetInstance();
-        if (kvp != null)
+        var timerManager = SFTimerManager.GetInstance();
+        if (timerManager != null)
         {
-            kvp.AddTimer(delay, () =>
+            timerManager.AddTimer(delay, () =>
             {
                 SetDestinationIndex(destinationIndex);
             });
