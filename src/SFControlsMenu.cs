@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using LocalizationEditor;
 
@@ -83,9 +82,9 @@ public class SFControlsMenu : MonoBehaviour
     void OnEnable()
     {
         //add to SFTheButton a possibly customised onClickEvent to now have a single place to modify
-        BackButton.OnClickAction = new UnityAction(OnBackButtonClickAction);
-        DefaultsButton.OnClickAction = new UnityAction(OnDefaultsButtonClickAction);
-        AssignButton.OnClickAction = new UnityAction(OnAssignButtonClickAction);
+        BackButton.OnClickAction = OnBackButtonClickAction;
+        DefaultsButton.OnClickAction = OnDefaultsButtonClickAction;
+        AssignButton.OnClickAction = OnAssignButtonClickAction;
 
         SetDefaults();
         _enabled = true;

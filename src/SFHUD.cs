@@ -525,7 +525,7 @@ public class SFHUD : MonoBehaviour
 		// happens at once. Retry and continue follow the same pattern.
 		if (SFAdRotator.GetInstance().CanShowAd())
 		{
-			SFAdRotator.GetInstance().OnAdRotatorClosed = new UnityAction(this.NextModeButtonClicked);
+			SFAdRotator.GetInstance().OnAdRotatorClosed = this.NextModeButtonClicked;
 			SFAdRotator.GetInstance().Show();
 		}
 		else
@@ -774,9 +774,9 @@ public class SFHUD : MonoBehaviour
 					return;
 				}
 				SFEndlevelgears endLevelGears = UnityEngine.Object.FindObjectOfType<SFEndlevelgears>();
-				endLevelGears.RetryButton.OnClickAction = new UnityAction(this.OnRetryButtonClicked);
-				endLevelGears.NextButton.OnClickAction = new UnityAction(this.OnContinueButtonClicked);
-				endLevelGears.NextModeButton.OnClickAction = new UnityAction(this.OnNextModeButtonClicked);
+				endLevelGears.RetryButton.OnClickAction = this.OnRetryButtonClicked;
+				endLevelGears.NextButton.OnClickAction = this.OnContinueButtonClicked;
+				endLevelGears.NextModeButton.OnClickAction = this.OnNextModeButtonClicked;
 				endLevelGears.hard_mode = (hasSurvival || animFinishedAction != null);
 				endLevelGears.time_trial = hasTimeTrial;
 				endLevelGears.current_gear = 0;
@@ -825,7 +825,7 @@ public class SFHUD : MonoBehaviour
 	{
 		if (SFAdRotator.GetInstance().CanShowAd())
 		{
-			SFAdRotator.GetInstance().OnAdRotatorClosed = new UnityAction(this.RetryButtonClicked);
+			SFAdRotator.GetInstance().OnAdRotatorClosed = this.RetryButtonClicked;
 			SFAdRotator.GetInstance().Show();
 		}
 		else
@@ -872,7 +872,7 @@ public class SFHUD : MonoBehaviour
 	{
 		if (SFAdRotator.GetInstance().CanShowAd())
 		{
-			SFAdRotator.GetInstance().OnAdRotatorClosed = new UnityAction(this.ContinueButtonClicked);
+			SFAdRotator.GetInstance().OnAdRotatorClosed = this.ContinueButtonClicked;
 			SFAdRotator.GetInstance().Show();
 		}
 		else

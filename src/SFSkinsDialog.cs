@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 public class SFSkinsDialog : MonoBehaviour 
 {
@@ -21,7 +20,7 @@ public class SFSkinsDialog : MonoBehaviour
     void Awake()
     {
         //add to SFTheButton a possibly customised onClickEvent to now have a single place to modify
-        CloseButton.OnClickAction = new UnityAction(OnCloseButtonClicked);
+        CloseButton.OnClickAction = OnCloseButtonClicked;
     }
 
     /// <summary>
