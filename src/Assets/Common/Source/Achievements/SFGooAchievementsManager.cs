@@ -8,7 +8,7 @@ namespace Assets.Common.Source.Achievements {
             Notify(SFAchievementTriggerType.VirtualItemUpdatedTrigger, t => ((SFVirtualItemUpdatedAchievementTrigger) t).NotifyVirtualItemUpdated(virtualItemId, quantity));
         }
 
-        public void NotifyVirtualItemEquiped(string[] virtualItemIds) {
+        public void NotifyVirtualItemEquipped(string[] virtualItemIds) {
             Notify(SFAchievementTriggerType.VirtualItemEquipTrigger, t => ((SFVirtualItemEquipAchievementTrigger) t).NotifyVirtualItemEquipped(virtualItemIds));
         }
 
